@@ -1,0 +1,917 @@
+using System;
+using Android.App;
+using Android.Content;
+using AndroidApp1.Resources.layout;
+using ClassLibrary.DataLayer;
+using ClassLibrary.Network;
+using ClassLibrary.Models;
+using ClassLibrary;
+using Android.Widget;
+using System.Json;
+using System.Collections.Generic;
+using Android.Views;
+using Android.Runtime;
+using Android.OS;
+using System.Threading.Tasks;
+using Android.Support.V4.App;
+using System.Threading;
+using ClassLibrary.Errors;
+using Java.Lang.Reflect;
+using Xamarin.Android;
+using Android.Graphics.Drawables;
+using Android;
+using ClassLibrary.Teams;
+using Android.Views.InputMethods;
+
+namespace EvsaLin
+{
+  /// <summary>
+  /// One row of the fight list. An id of 0 means no fight was loaded: it is the default, and
+  /// GetFightList replaces the name of such a row with an error text.
+  /// </summary>
+  public class MyItem
+  {
+    public string name { get; set; }
+    public string fight { get; set; }
+    public int id { get; set; }
+
+    // Constructor
+    public MyItem()
+    {
+      name = "";
+      fight = "";
+      id = 0;
+    }
+
+    private MyItem GetInstance()
+    {
+      return this;
+    }
+
+  }
+
+
+  /// <summary>
+  /// Adapter over the shared fight collection. It keeps a reference to the list rather than a copy,
+  /// so callers must call NotifyDataSetChanged after changing it.
+  /// </summary>
+  public class MyAdapter : BaseAdapter, IMenuItemOnMenuItemClickListener
+  {
+    private readonly System.Collections.ObjectModel.ObservableCollection<MyItem> _list;
+    private readonly Activity _context;
+    protected MenuItemOnMenuItemClickEventArgs listener;
+
+    public MyAdapter(Activity context, System.Collections.ObjectModel.ObservableCollection<MyItem> list)
+    {
+      _context = context;
+      _list = list;
+    }
+
+    public override int Count
+    {
+      // A null list counts as empty.
+      get { return _list?.Count ?? 0; }
+    }
+
+    public override Java.Lang.Object GetItem(int position)
+    {
+      var item = _list[position];
+      // BaseAdapter must return a Java object, so the managed item is wrapped.
+      var wrapper = new Android.JU.JavaObjectWrapper<MyItem> { Obj = item };
+      return wrapper;
+    }
+
+    public MyItem GetMyItem(int position)
+    {
+      var item = _list[position];
+      return item;
+    }
+
+    public override long GetItemId(int position)
+    {
+      // The row position serves as the id. The fight id lives in MyItem.id.
+      return position;
+    }
+
+    public override Android.Views.View GetView(int position, Android.Views.View convertView, ViewGroup parent)
+    {
+      MyItem item = null;
+      // A position past the end leaves item null. The resulting exception is caught below and the
+      // recycled view is returned unchanged.
+      if (_list.Count > position)
+      {
+        item = _list[position];
+      }
+
+      // Recycles convertView when given and inflates lv_test only otherwise.
+      var view = (convertView ?? _context.LayoutInflater.Inflate(Resource.Layout.lv_test, parent, false)) as
+          LinearLayout;
+
+      TextView nameTextView = view.FindViewById(Resource.Id.nameText) as TextView;
+      TextView idTextView = view.FindViewById(Resource.Id.idText) as TextView;
+
+      try
+      {
+        nameTextView.SetText(item.name, TextView.BufferType.Normal);
+
+
+        if (idTextView != null)
+        {
+          idTextView.SetText(item.id.ToString(), TextView.BufferType.Normal);
+        }
+        else
+        {
+          idTextView.SetText("0", TextView.BufferType.Normal);
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var message = ex.Message;
+      }
+      return view;
+    }
+    bool IMenuItemOnMenuItemClickListener.OnMenuItemClick(IMenuItem item)
+    {
+      return false;
+    }
+  }
+
+}
+
+namespace EvsaLin.Resources.layout
+{
+  /// <summary>
+  /// Tab that lists fights for the filter in Settings.selected_fight_filter. It loads the fights
+  /// through the web service into MainActivity._fights.
+  /// </summary>
+  public class listings_tab : Android.Support.V4.App.Fragment
+  {
+    private MyAdapter myListAdapter { set; get; }
+    public MyMenuAdapter adp { set; get; }
+    private ListView lv { get; set; }
+    private MySpinner spinner { set; get; }
+    private bool bIsFetchingList { set; get; }
+    private CancellationTokenSource cts { get; set; }
+
+    public bool Cancled { set; get; }
+
+    public override void OnStart()
+    {
+      // Reset on every start.
+      bIsFetchingList = false;
+      base.OnStart();
+    }
+
+    public override void OnResume()
+    {
+      try
+      {
+
+        // Filters up to LOCATION in enum order do not reload here. Loading also waits until
+        // MainActivity.MyBoolean is set.
+        if (Settings.selected_fight_filter > FIGHT_FILTER.LOCATION)
+        {
+          if (!((MainActivity)(this.Activity)).MyBoolean)
+          {
+            base.OnResume();
+            return;
+          }
+          // GetFightSelection stores the filter back into Settings. Only the list display is
+          // refreshed here; no fetch is started.
+          var item = GetFightSelectionFromSettings();
+          GetFightSelection(item);
+          NotifyUpdate();
+        }
+        base.OnResume();
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+    }
+
+    public override void OnAttach(Context context)
+    {
+      // Same filter gate as OnResume. base.OnAttach must still run on every early exit.
+      if (!(Settings.selected_fight_filter > FIGHT_FILTER.LOCATION))
+      {
+        base.OnAttach(context);
+        return;
+      }
+      var item = GetFightSelectionFromSettings();
+      var input = GetFightSelection(item);
+      if (!((MainActivity)(this.Activity)).MyBoolean)
+      {
+        base.OnAttach(context);
+        return;
+      }
+      try
+      {
+        CancellationTokenSource cts = new CancellationTokenSource();
+        // This call is not awaited, so the fetch continues in the background after OnAttach
+        // returns. Only exceptions thrown before its first await reach this catch.
+        GetFightList(input, cts.Token, item);
+        cts = null;
+      }
+      catch (System.OperationCanceledException e)
+      {
+        var msg = e.Message;
+        MainActivity._fights.Clear();
+        NotifyUpdate();
+        cts = null;
+      }
+      lv = (ListView)Activity.FindViewById(Resource.Id.lvCompanies);
+      NotifyUpdate();
+
+      base.OnAttach(context);
+    }
+
+    public View onCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+    {
+      var view = inflater.Inflate(Resource.Layout.listings_tab, container, false);
+      return view;
+    }
+
+    private void spinner_SelectedFight(object sender, AdapterView.ItemClickEventArgs e)
+    {
+      try
+      {
+        var MyItemSpinner = (ListView)sender;
+        // Stores the tapped fight's id for MainActivity and switches the pager to page 1, where
+        // that fight is shown.
+        MainActivity.ShowFightById = ((MyAdapter)MyItemSpinner.Adapter).GetMyItem(e.Position).id;
+
+        ((MainActivity)(this.Activity)).pager.SetCurrentItem(1, true);
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+    }
+
+    public override void OnDestroy()
+    {
+      base.OnDestroy();
+    }
+
+    public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+    {
+      try
+      {
+        var view = inflater.Inflate(Resource.Layout.listings_tab, container, false);
+        lv = (ListView)view.FindViewById(Resource.Id.lvCompanies);
+        // The adapter wraps the static MainActivity._fights, so every instance of this tab shares
+        // one list.
+        myListAdapter = new MyAdapter(this.Activity, MainActivity._fights);
+
+        if (lv.Id == Resource.Id.lvCompanies)
+        {
+          lv.Adapter = myListAdapter;
+          lv.ItemClick += spinner_SelectedFight;
+        }
+        return view;
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+      return null;
+    }
+
+    async void OnDraw(object sender, AdapterView.ItemSelectedEventArgs e)
+    {
+      try
+      {
+        var spinner = (Spinner)sender;
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+    }
+
+
+    # region Business logic
+
+    /// <summary>
+    /// Json data to a string;
+    /// </summary>
+    /// <param name="value"></param>
+    /// <param name="oneObject"></param>
+    /// <param name="sub"></param>
+    /// <returns></returns>
+    private string ConstructJsonValue(string value, JsonObject oneObject, bool sub = false)
+    {
+      var mystring = "";
+
+      try
+      {
+        JsonValue element = "";
+
+        oneObject.TryGetValue(value, out element);
+
+        mystring = element.ToString();
+
+        if (!string.IsNullOrEmpty(mystring))
+        {
+          if (mystring.Length > 0)
+          {
+            mystring = element.ToString().Replace("\"", "");
+
+            if (sub && mystring.Length > 0)
+            {
+              mystring = mystring.Substring(0, 1);
+            }
+          }
+
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+
+      return mystring;
+    }
+
+    /// <summary>
+    /// last name first name, estimate begin time
+    /// </summary>
+    /// <param name="oneObject"></param>
+    /// <param name="result"></param>
+    /// <returns></returns>
+    private string ConstructCompetitorNames(JsonObject oneObject, int result)
+    {
+      var mystring = "";
+
+      try
+      {
+        var lastName = ConstructJsonValue("LastName", oneObject);
+        var firstName = ConstructJsonValue("Name", oneObject);
+
+        var begin_time = ConstructJsonValue("EstimateTime", oneObject);
+        var number = ConstructJsonValue("fightNumber", oneObject);
+
+        mystring = lastName + " " + firstName + " " + begin_time;
+
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+
+      return mystring;
+    }
+
+    /// <summary>
+    /// Construct the string names beginning with the first letter of the first name
+    /// Leading to a final string looking like this: "A.Smith vs B.Jones"
+    /// </summary>
+    /// <param name="oneObject"></param>
+    /// <param name="result"></param>
+    /// <returns></returns>
+    private string ConstructNames(JsonObject oneObject, int result)
+    {
+      var mystring = "";
+      var append = "";
+
+      try
+      {
+        var name1 = ConstructJsonValue("Name1", oneObject, true);
+        var name2 = ConstructJsonValue("Name2", oneObject, true);
+
+        var lastname1 = ConstructJsonValue("LastName1", oneObject);
+        var lastname2 = ConstructJsonValue("LastName2", oneObject);
+
+        if (lastname1 == "")
+        {
+          lastname1 = "Unknown";
+        }
+
+        if (lastname2 == "")
+        {
+          lastname2 = "Unknown";
+        }
+
+        if (name1.Length > 0)
+        {
+          mystring = mystring + name1 + "." + lastname1;
+        }
+
+        if (name1.Length == 0)
+        {
+          // The trailing space keeps the text readable when no initial precedes the last name.
+          mystring = mystring + lastname1 + " ";
+        }
+
+        if (result == 2 || result == 1)
+        {
+          mystring += " - ";
+        }
+
+        if (result == 3)
+        {
+          var MyResult = ConstructJsonValue("Result", oneObject);
+          mystring = mystring + " " + MyResult + " ";
+        }
+
+        if (result == 1)
+        {
+          var Winner = ConstructJsonValue("Winner", oneObject);
+
+          if (string.Compare("0", Winner) == 0)
+            append = ", N/A";
+
+          if (string.Compare("1", Winner) == 0)
+            append = ", Blue";
+
+          if (string.Compare("2", Winner) == 0)
+            append = ", Red";
+
+          if (string.Compare("1", Winner) == 0 || string.Compare("2", Winner) == 0)
+            append = append + " " + FightPageInfo.OpcaveToString(ConstructJsonValue("Opgave", oneObject));
+        }
+
+        mystring += " vs ";
+
+
+        if (name2.Length > 0)
+        {
+          mystring = mystring + name2 + "." + lastname2;
+        }
+
+        if (name2.Length == 0)
+        {
+          mystring += lastname2;
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+      // The winner part is appended after both names, not between them.
+      return mystring + append;
+    }
+
+    public async Task<List<int>> GetCount(int _type, int teamnumber = 0, string firstname = "", string lastname = "")
+    {
+      List<int> res = new List<int>();
+
+      try
+      {
+        // Filters up to ALL_ENDED in enum order never send team or competitor values, so the
+        // request covers the whole competition.
+        if (_type <= (int)ClassLibrary.DataLayer.FIGHT_FILTER.ALL_ENDED)
+        {
+          firstname = "";
+          lastname = "";
+          teamnumber = 0;
+        }
+
+        JsonValue json = null;
+        // The names go into the query unencoded, so a space or '&' in a name changes the query.
+        var myString = "http://api.example/api/competition/getFightIds?ref_id=" + Settings.ref_id + "&_type=" + _type + "&team=" + teamnumber + "&fname=" + firstname + "&lname=" + lastname;
+
+        json = await ((MainActivity)(this.Activity)).FetchAsyncData(myString);
+
+        if (json != null)
+        {
+          // Expects a flat JSON array of ints such as [12,15,40]. Stripping the first and last
+          // characters and splitting on commas gives 12, 15 and 40. If any element fails to parse,
+          // the exception is swallowed and the ids parsed so far are returned.
+          var MyStrings = json.ToString();
+          // remove brackets
+          MyStrings = MyStrings.Remove(MyStrings.Length - 1, 1);
+          MyStrings = MyStrings.Remove(0, 1);
+
+
+          var result = MyStrings.Split(',');
+          foreach (var i in result)
+          {
+            res.Add(System.Convert.ToInt32(i));
+          }
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+
+      return res;
+    }
+
+    /// <summary>
+    /// Loads one fight and formats its row text according to the current filter. On any failure it
+    /// returns a MyItem with id 0, which the caller treats as an error row.
+    /// </summary>
+    private async Task<MyItem> GetItem(int _id, int _type, CancellationToken ct)
+    {
+      MyItem item = new MyItem();
+
+      try
+      {
+        var myString = "http://api.example/api/competition/getFightById?id=" + _id;
+
+        var result = await ((MainActivity)(this.Activity)).FetchAsyncData(myString);
+
+        var fightJson = (JsonObject)result;
+
+        JsonValue json = "", jsonId = "", jsonFightNumber = "";
+
+        var combined = "";
+        switch (Settings.selected_fight_filter)
+        {
+          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_COMING:
+            {
+
+              combined += ConstructNames(fightJson, 1);
+              fightJson.TryGetValue("EstimateTime", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              fightJson.TryGetValue("FightType", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              break;
+            }
+          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_COMING_MY_COMPETITION:
+            {
+              combined += ConstructNames(fightJson, 2);
+              fightJson.TryGetValue("EstimateTime", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              fightJson.TryGetValue("FightType", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              break;
+            }
+          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_ENDED:
+            {
+              combined += ConstructNames(fightJson, 3);
+              fightJson.TryGetValue("FightTime", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              fightJson.TryGetValue("Winner", out json);
+              // Winner must be numeric here. Int32.Parse throws on anything else, and the whole
+              // item then stays at id 0.
+              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
+              fightJson.TryGetValue("Opgave", out json);
+              combined = combined + " " + FightPageInfo.OpcaveToString(((object)json).ToString().Replace("\"", ""));
+              break;
+            }
+
+          case ClassLibrary.DataLayer.FIGHT_FILTER.MY_LISTINGS_COMING:
+            {
+              combined += ConstructNames(fightJson, 5);
+              fightJson.TryGetValue("EstimateTime", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              fightJson.TryGetValue("Winner", out json);
+              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
+
+              fightJson.TryGetValue("Opgave", out json);
+              combined = combined + " " + FightPageInfo.OpcaveToString(((object)json).ToString().Replace("\"", ""));
+              break;
+            }
+
+          case ClassLibrary.DataLayer.FIGHT_FILTER.MY_LISTINGS_ALL:
+            {
+              combined += ConstructNames(fightJson, 4);
+              fightJson.TryGetValue("EstimateTime", out json);
+              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              break;
+            }
+        }
+
+        fightJson.TryGetValue("id", out jsonId);
+        fightJson.TryGetValue("FightNumber", out jsonFightNumber);
+        // The row text starts with the formatted fight number, followed by the filter-specific
+        // part.
+        item.fight = FightPageInfo.ConstructFightNumber((string)jsonFightNumber);
+        item.name = item.fight + " " + combined;
+        item.id = Convert.ToInt32(((object)jsonId).ToString());
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+
+      return item;
+    }
+
+    public void ShowAlertDialog(string title, string message)
+    {
+      var alert = new AlertDialog.Builder(this.Activity).Create();
+      alert.SetIcon(Resource.Drawable.ic_launcherx);
+      alert.SetTitle(title);
+      alert.SetMessage(message);
+      alert.SetButton(GetString(Resource.String.ok), (s, args) =>
+      {
+        alert.Cancel();
+      });
+      alert.Show();
+    }
+
+    /// <summary>
+    /// Only acts once both the ListView and the adapter exist, so it is harmless before the view is
+    /// created.
+    /// </summary>
+    public void NotifyUpdate()
+    {
+      try
+      {
+        if (lv != null && myListAdapter != null)
+        {
+          myListAdapter.NotifyDataSetChanged();
+          lv.InvalidateViews();
+          lv.RefreshDrawableState();
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+    }
+
+    /// <summary>
+    /// Rebuilds MainActivity._fights one fight at a time and refreshes the list after each fight.
+    /// It returns false when nothing was fetched because of a guard. The pos argument is used only
+    /// for the team and competitor checks.
+    /// </summary>
+    private async Task<bool> GetFightList(string t, CancellationToken ct, FIGHT_FILTER pos = 0)
+    {
+      try
+      {
+        // Handling UI performance ..
+        var climberActivity = (MainActivity)this.Activity;
+        if (climberActivity != null)
+        {
+          // Skips the fetch unless the pager is on page 2.
+          if (climberActivity.pager.CurrentItem != 2)
+          {
+            return false;
+          }
+        }
+        // ADVANCED users who choose the team listing need a team id. Both "0" and empty count as
+        // unset.
+        if ((Settings.license == LICENCE.ADVANCED) && ("0").CompareTo(Settings.defaultSelected_team_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_ALL
+          || (Settings.license == LICENCE.ADVANCED) && String.IsNullOrEmpty(Settings.defaultSelected_team_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_ALL)
+        {
+          ShowAlertDialog(GetString(Resource.String.aydabr), GetString(Resource.String.pste));
+          return false;
+        }
+        // ADVANCED users who choose the coming listing need a competitor. Both "0" and empty count
+        // as unset.
+        if ((Settings.license == LICENCE.ADVANCED) && ("0").CompareTo(Settings.defaultSelected_competitor_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_COMING
+          || (Settings.license == LICENCE.ADVANCED) && String.IsNullOrEmpty(Settings.defaultSelected_competitor_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_COMING)
+        {
+          ShowAlertDialog(GetString(Resource.String.aydabr), GetString(Resource.String.pstc));
+          return false;
+        }
+        if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION)
+        {
+          return false;
+        }
+        if (String.IsNullOrEmpty(t))
+        {
+          return false;
+        }
+
+        String CompetitorFirstName = "";
+        String CompetitorLastName = "";
+
+        Cancled = false;
+
+        try
+        {
+          // The competitor is stored as "First Last". A single word leaves the last name empty,
+          // because the IndexOutOfRange exception is caught.
+          if (!string.IsNullOrEmpty(Settings.defaultSelected_competitor))
+          {
+            CompetitorFirstName = Settings.defaultSelected_competitor.Split(' ')[0];
+          }
+          if (!string.IsNullOrEmpty(Settings.defaultSelected_competitor))
+          {
+            CompetitorLastName = Settings.defaultSelected_competitor.Split(' ')[1];
+          }
+        }
+        catch (System.Exception ex)
+        {
+          var msg = ex.Message;
+        }
+
+        //  0 => all, otherwise team number
+        var TeamNumber = 0;
+        // Throws a FormatException for a non-numeric team id, which the outer catch swallows and
+        // so aborts the whole fetch.
+        if (!string.IsNullOrEmpty(Settings.defaultSelected_team_id))
+        {
+          TeamNumber = System.Convert.ToInt32(Settings.defaultSelected_team_id);
+        }
+        var ids = await GetCount((int)Settings.selected_fight_filter, TeamNumber, CompetitorFirstName, CompetitorLastName);
+
+        var count = ids.Count;
+
+        if (count > 0)
+        {
+          lv = (ListView)((Activity)(this.Activity)).FindViewById(Resource.Id.lvCompanies);
+          // The list is cleared only after ids have arrived, so the old rows stay visible while
+          // the id request runs.
+          MainActivity._fights.Clear();
+
+          for (var i = 0; i < count; i++)
+          {
+            try
+            {
+              MyItem MyItem = null;
+              // When MainActivity.MyBoolean turns false mid-loop, the list is emptied and the loop
+              // stops.
+              if (climberActivity.MyBoolean)
+              {
+                try
+                {
+                  // Cancellation is checked before each item. A cancel clears the partial list
+                  // rather than leaving it half-filled.
+                  ct.ThrowIfCancellationRequested();
+                  MyItem = await GetItem(ids[i], (int)Settings.selected_fight_filter, ct);
+                  // A failed item still takes a row, so the list keeps one row per returned id.
+                  if (MyItem.id == 0)
+                  {
+                    MyItem.name = "Something went wrong, please try again.";
+                    MainActivity._fights.Add(MyItem);
+                    NotifyUpdate();
+                    continue;
+                  }
+                  MainActivity._fights.Add(MyItem);
+                  NotifyUpdate();
+                }
+                catch (System.OperationCanceledException e)
+                {
+                  var msg = e.Message;
+                  MainActivity._fights.Clear();
+                  NotifyUpdate();
+                  break;
+                }
+              }
+              else
+              {
+                MainActivity._fights.Clear();
+                NotifyUpdate();
+                return true;
+              }
+            }
+            catch (System.Exception ex)
+            {
+              var msg = ex.Message;
+            }
+          }
+        }
+        else
+        {
+          MainActivity._fights.Clear();
+          NotifyUpdate();
+        }
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+      }
+
+      return true;
+    }
+
+    public void EmptyList()
+    {
+      MainActivity._fights.Clear();
+      NotifyUpdate();
+    }
+
+    /// <summary>
+    /// Maps the stored filter to itself. A value not listed comes back as 0.
+    /// </summary>
+    private FIGHT_FILTER GetFightSelectionFromSettings()
+    {
+      FIGHT_FILTER FightFilter = 0;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_COMING) FightFilter = FIGHT_FILTER.ALL_COMING;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_COMING_MY_COMPETITION) FightFilter = FIGHT_FILTER.ALL_COMING_MY_COMPETITION;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_ENDED) FightFilter = FIGHT_FILTER.ALL_ENDED;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.MY_LISTINGS_ALL) FightFilter = FIGHT_FILTER.MY_LISTINGS_ALL;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.MY_LISTINGS_COMING) FightFilter = FIGHT_FILTER.MY_LISTINGS_COMING;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION) FightFilter = FIGHT_FILTER.LOCATION;
+      return FightFilter;
+    }
+
+    /// <summary>
+    /// Returns the service name for the filter and also writes the filter into Settings. Both
+    /// MY_LISTINGS filters use GetMyTeamMembers. LOCATION and unknown values return an empty
+    /// string.
+    /// </summary>
+    private string GetFightSelection(FIGHT_FILTER input)
+    {
+      var input_fightselection = "";
+
+      switch (input)
+      {
+        case FIGHT_FILTER.ALL_COMING:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.ALL_COMING;
+            input_fightselection = "getAllfights";
+            break;
+          }
+        case FIGHT_FILTER.ALL_COMING_MY_COMPETITION:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.ALL_COMING_MY_COMPETITION;
+            input_fightselection = "getComingFights";
+            break;
+          }
+        case FIGHT_FILTER.ALL_ENDED:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.ALL_ENDED;
+            input_fightselection = "getAllEndedFights";
+            break;
+          }
+        case FIGHT_FILTER.MY_LISTINGS_ALL:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.MY_LISTINGS_ALL;
+            input_fightselection = "GetMyTeamMembers";
+            break;
+          }
+        case FIGHT_FILTER.MY_LISTINGS_COMING:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.MY_LISTINGS_COMING;
+            input_fightselection = "GetMyTeamMembers";
+            break;
+          }
+        case FIGHT_FILTER.LOCATION:
+          {
+            Settings.selected_fight_filter = FIGHT_FILTER.LOCATION;
+            return input_fightselection;
+          }
+      }
+
+      return input_fightselection;
+    }
+
+    public async void OnMenuItemClicked(object sender, int position)
+    {
+      try
+      {
+        // update to the filter
+        String t = "";
+
+        var ref_id = Settings.ref_id;
+
+        // A ref_id of "0" means no competition has been chosen, so no request is sent.
+        if (ref_id.CompareTo("0") == 0)
+        {
+          ShowAlertDialog(GetString(Resource.String.aydabr), GetString(Resource.String.pstpy));
+          return;
+        }
+
+        // Menu positions are 0-based while the filter values start at 1. Position 0 selects filter
+        // 1.
+        t = GetFightSelection((FIGHT_FILTER)(position + 1));
+
+        if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION)
+        {
+          return;
+        }
+
+        if (t.Length > 0)
+        {
+          try
+          {
+            // Cancels the previous load before starting a new one, so an older loop stops adding
+            // rows to the shared list.
+            if (cts != null)
+            {
+              this.cts.Cancel();
+            }
+
+            cts = new CancellationTokenSource();
+            var result = await GetFightList(t, cts.Token, ((FIGHT_FILTER)(position + 1)));
+          }
+          catch (System.OperationCanceledException)
+          {
+          }
+          catch (System.Exception ex)
+          {
+            var msg = ex.Message;
+            MainActivity._fights.Clear();
+            NotifyUpdate();
+            cts = null;
+          }
+          NotifyUpdate();
+        }
+      }
+      catch (Android.OS.OperationCanceledException)
+      {
+        MainActivity._fights.Clear();
+        NotifyUpdate();
+        return;
+      }
+      catch (System.Exception ex)
+      {
+        var msg = ex.Message;
+        return;
+      }
+    }
+
+    #endregion Business logic
+
+  }
+
+}
