@@ -1,7 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
-using Android.Graphics;
 using Android.OS;
 using Android.Preferences;
 using Android.Support.V4.App;
@@ -9,7 +7,6 @@ using Android.Support.V4.View;
 using Android.Support.V7.App;
 using Android.Util;
 using Android.Views;
-using Android.Webkit;
 using Android.Widget;
 using ClassLibrary;
 using EvsaLin.Resources.layout;

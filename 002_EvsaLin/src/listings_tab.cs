@@ -15,13 +15,7 @@ using Android.OS;
 using System.Threading.Tasks;
 using Android.Support.V4.App;
 using System.Threading;
-using ClassLibrary.Errors;
-using Java.Lang.Reflect;
-using Xamarin.Android;
-using Android.Graphics.Drawables;
 using Android;
-using ClassLibrary.Teams;
-using Android.Views.InputMethods;
 
 namespace EvsaLin
 {
@@ -167,9 +161,9 @@ namespace EvsaLin.Resources.layout
       try
       {
 
-        // Filters up to LOCATION in enum order do not reload here. Loading also waits until
+        // Filters up to NONE in enum order do not reload here. Loading also waits until
         // MainActivity.MyBoolean is set.
-        if (Settings.selected_fight_filter > FIGHT_FILTER.LOCATION)
+        if (Settings.selected_fight_filter > FIGHT_FILTER.NONE)
         {
           if (!((MainActivity)(this.Activity)).MyBoolean)
           {
@@ -193,7 +187,7 @@ namespace EvsaLin.Resources.layout
     public override void OnAttach(Context context)
     {
       // Same filter gate as OnResume. base.OnAttach must still run on every early exit.
-      if (!(Settings.selected_fight_filter > FIGHT_FILTER.LOCATION))
+      if (!(Settings.selected_fight_filter > FIGHT_FILTER.NONE))
       {
         base.OnAttach(context);
         return;
@@ -459,9 +453,9 @@ namespace EvsaLin.Resources.layout
 
       try
       {
-        // Filters up to ALL_ENDED in enum order never send team or competitor values, so the
+        // Filters up to ENDED in enum order never send team or competitor values, so the
         // request covers the whole competition.
-        if (_type <= (int)ClassLibrary.DataLayer.FIGHT_FILTER.ALL_ENDED)
+        if (_type <= (int)ClassLibrary.DataLayer.FIGHT_FILTER.ENDED)
         {
           firstname = "";
           lastname = "";
@@ -521,7 +515,7 @@ namespace EvsaLin.Resources.layout
         var combined = "";
         switch (Settings.selected_fight_filter)
         {
-          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_COMING:
+          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL:
             {
 
               combined += ConstructNames(fightJson, 1);
@@ -531,7 +525,7 @@ namespace EvsaLin.Resources.layout
               combined = combined + " " + ((object)json).ToString().Replace("\"", "");
               break;
             }
-          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_COMING_MY_COMPETITION:
+          case ClassLibrary.DataLayer.FIGHT_FILTER.COMING:
             {
               combined += ConstructNames(fightJson, 2);
               fightJson.TryGetValue("EstimateTime", out json);
@@ -540,7 +534,7 @@ namespace EvsaLin.Resources.layout
               combined = combined + " " + ((object)json).ToString().Replace("\"", "");
               break;
             }
-          case ClassLibrary.DataLayer.FIGHT_FILTER.ALL_ENDED:
+          case ClassLibrary.DataLayer.FIGHT_FILTER.ENDED:
             {
               combined += ConstructNames(fightJson, 3);
               fightJson.TryGetValue("FightTime", out json);
@@ -554,7 +548,7 @@ namespace EvsaLin.Resources.layout
               break;
             }
 
-          case ClassLibrary.DataLayer.FIGHT_FILTER.MY_LISTINGS_COMING:
+          case ClassLibrary.DataLayer.FIGHT_FILTER.MYCOMPEITOR:
             {
               combined += ConstructNames(fightJson, 5);
               fightJson.TryGetValue("EstimateTime", out json);
@@ -567,7 +561,7 @@ namespace EvsaLin.Resources.layout
               break;
             }
 
-          case ClassLibrary.DataLayer.FIGHT_FILTER.MY_LISTINGS_ALL:
+          case ClassLibrary.DataLayer.FIGHT_FILTER.MYTEAM:
             {
               combined += ConstructNames(fightJson, 4);
               fightJson.TryGetValue("EstimateTime", out json);
@@ -645,23 +639,23 @@ namespace EvsaLin.Resources.layout
             return false;
           }
         }
-        // ADVANCED users who choose the team listing need a team id. Both "0" and empty count as
+        // TEAM_COACH users who choose the team listing need a team id. Both "0" and empty count as
         // unset.
-        if ((Settings.license == LICENCE.ADVANCED) && ("0").CompareTo(Settings.defaultSelected_team_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_ALL
-          || (Settings.license == LICENCE.ADVANCED) && String.IsNullOrEmpty(Settings.defaultSelected_team_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_ALL)
+        if ((Settings.license == LICENCE.TEAM_COACH) && ("0").CompareTo(Settings.defaultSelected_team_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MYTEAM
+          || (Settings.license == LICENCE.TEAM_COACH) && String.IsNullOrEmpty(Settings.defaultSelected_team_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MYTEAM)
         {
           ShowAlertDialog(GetString(Resource.String.aydabr), GetString(Resource.String.pste));
           return false;
         }
-        // ADVANCED users who choose the coming listing need a competitor. Both "0" and empty count
+        // TEAM_COACH users who choose the competitor listing need a competitor. Both "0" and empty count
         // as unset.
-        if ((Settings.license == LICENCE.ADVANCED) && ("0").CompareTo(Settings.defaultSelected_competitor_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_COMING
-          || (Settings.license == LICENCE.ADVANCED) && String.IsNullOrEmpty(Settings.defaultSelected_competitor_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MY_LISTINGS_COMING)
+        if ((Settings.license == LICENCE.TEAM_COACH) && ("0").CompareTo(Settings.defaultSelected_competitor_id) == 0 && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MYCOMPEITOR
+          || (Settings.license == LICENCE.TEAM_COACH) && String.IsNullOrEmpty(Settings.defaultSelected_competitor_id) && (String.Compare("GetMyTeamMembers", t) == 0) && pos == FIGHT_FILTER.MYCOMPEITOR)
         {
           ShowAlertDialog(GetString(Resource.String.aydabr), GetString(Resource.String.pstc));
           return false;
         }
-        if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION)
+        if (Settings.selected_fight_filter == FIGHT_FILTER.NONE)
         {
           return false;
         }
@@ -785,18 +779,18 @@ namespace EvsaLin.Resources.layout
     private FIGHT_FILTER GetFightSelectionFromSettings()
     {
       FIGHT_FILTER FightFilter = 0;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_COMING) FightFilter = FIGHT_FILTER.ALL_COMING;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_COMING_MY_COMPETITION) FightFilter = FIGHT_FILTER.ALL_COMING_MY_COMPETITION;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL_ENDED) FightFilter = FIGHT_FILTER.ALL_ENDED;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.MY_LISTINGS_ALL) FightFilter = FIGHT_FILTER.MY_LISTINGS_ALL;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.MY_LISTINGS_COMING) FightFilter = FIGHT_FILTER.MY_LISTINGS_COMING;
-      if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION) FightFilter = FIGHT_FILTER.LOCATION;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.ALL) FightFilter = FIGHT_FILTER.ALL;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.COMING) FightFilter = FIGHT_FILTER.COMING;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.ENDED) FightFilter = FIGHT_FILTER.ENDED;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.MYTEAM) FightFilter = FIGHT_FILTER.MYTEAM;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.MYCOMPEITOR) FightFilter = FIGHT_FILTER.MYCOMPEITOR;
+      if (Settings.selected_fight_filter == FIGHT_FILTER.NONE) FightFilter = FIGHT_FILTER.NONE;
       return FightFilter;
     }
 
     /// <summary>
     /// Returns the service name for the filter and also writes the filter into Settings. Both
-    /// MY_LISTINGS filters use GetMyTeamMembers. LOCATION and unknown values return an empty
+    /// MYTEAM and MYCOMPEITOR use GetMyTeamMembers. NONE and unknown values return an empty
     /// string.
     /// </summary>
     private string GetFightSelection(FIGHT_FILTER input)
@@ -805,39 +799,39 @@ namespace EvsaLin.Resources.layout
 
       switch (input)
       {
-        case FIGHT_FILTER.ALL_COMING:
+        case FIGHT_FILTER.ALL:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.ALL_COMING;
+            Settings.selected_fight_filter = FIGHT_FILTER.ALL;
             input_fightselection = "getAllfights";
             break;
           }
-        case FIGHT_FILTER.ALL_COMING_MY_COMPETITION:
+        case FIGHT_FILTER.COMING:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.ALL_COMING_MY_COMPETITION;
+            Settings.selected_fight_filter = FIGHT_FILTER.COMING;
             input_fightselection = "getComingFights";
             break;
           }
-        case FIGHT_FILTER.ALL_ENDED:
+        case FIGHT_FILTER.ENDED:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.ALL_ENDED;
+            Settings.selected_fight_filter = FIGHT_FILTER.ENDED;
             input_fightselection = "getAllEndedFights";
             break;
           }
-        case FIGHT_FILTER.MY_LISTINGS_ALL:
+        case FIGHT_FILTER.MYTEAM:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.MY_LISTINGS_ALL;
+            Settings.selected_fight_filter = FIGHT_FILTER.MYTEAM;
             input_fightselection = "GetMyTeamMembers";
             break;
           }
-        case FIGHT_FILTER.MY_LISTINGS_COMING:
+        case FIGHT_FILTER.MYCOMPEITOR:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.MY_LISTINGS_COMING;
+            Settings.selected_fight_filter = FIGHT_FILTER.MYCOMPEITOR;
             input_fightselection = "GetMyTeamMembers";
             break;
           }
-        case FIGHT_FILTER.LOCATION:
+        case FIGHT_FILTER.NONE:
           {
-            Settings.selected_fight_filter = FIGHT_FILTER.LOCATION;
+            Settings.selected_fight_filter = FIGHT_FILTER.NONE;
             return input_fightselection;
           }
       }
@@ -865,7 +859,7 @@ namespace EvsaLin.Resources.layout
         // 1.
         t = GetFightSelection((FIGHT_FILTER)(position + 1));
 
-        if (Settings.selected_fight_filter == FIGHT_FILTER.LOCATION)
+        if (Settings.selected_fight_filter == FIGHT_FILTER.NONE)
         {
           return;
         }

@@ -6,7 +6,6 @@ using Android.Support.V4.App;
 using System;
 using Android.Content;
 using Android.Util;
-using Word;
 using ClassLibrary.DataLayer;
 using Android.Runtime;
 using System.Net.Http;

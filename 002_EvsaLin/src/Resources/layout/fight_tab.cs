@@ -5,9 +5,7 @@ using Android.Views;
 using Android.Widget;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Graphics.Drawables;
 using System.Json;
-using Android.Gms.Ads;
 using ClassLibrary.Network;
 using ClassLibrary;
 using ClassLibrary.Models;
@@ -48,8 +46,7 @@ namespace EvsaLin.Resources.layout
         sub_title.Text = ClassLibrary.DataLayer.Settings.startDate;
       }
 
-      // This lookup searches the host activity's view tree, not the layout inflated just above.
-      var number = Activity.FindViewById<TextView>(Resource.Id.fightnumber);
+      var number = view.FindViewById<TextView>(Resource.Id.fightnumber);
       if (number != null)
       {
         number.Text = ClassLibrary.Models.FightPageInfo.FightNumber;
@@ -61,7 +58,7 @@ namespace EvsaLin.Resources.layout
     }
 
     /// <summary>
-    /// NONE and TRIAL get a non-clickable button at half opacity. The other listed licences get a
+    /// UNKNOWN and PREVIEW get a non-clickable button at half opacity. The other listed licences get a
     /// fully opaque, clickable button. A licence value not listed in the switch leaves the button
     /// in whatever state it already has.
     /// </summary>
@@ -69,17 +66,17 @@ namespace EvsaLin.Resources.layout
       var listingsButton = view.FindViewById<Button>( Resource.Id.create_new_company_button);
       if ( listingsButton != null) {
         switch ( ClassLibrary.DataLayer.Settings.license) {
-          case ClassLibrary.DataLayer.LICENCE.NONE:
-          case ClassLibrary.DataLayer.LICENCE.TRIAL:
+          case ClassLibrary.DataLayer.LICENCE.UNKNOWN:
+          case ClassLibrary.DataLayer.LICENCE.PREVIEW:
             listingsButton.Clickable = false;
             listingsButton.Activated = false;
             listingsButton.Alpha = 0.5f;
             break;
           case ClassLibrary.DataLayer.LICENCE.FREE:
-          case ClassLibrary.DataLayer.LICENCE.COMP_BOSS:
-          case ClassLibrary.DataLayer.LICENCE.BASIC:
-          case ClassLibrary.DataLayer.LICENCE.ADVANCED:
-          case ClassLibrary.DataLayer.LICENCE.ORGANISER:
+          case ClassLibrary.DataLayer.LICENCE.PRO_COMPETITOR:
+          case ClassLibrary.DataLayer.LICENCE.DEBUG:
+          case ClassLibrary.DataLayer.LICENCE.TEAM_COACH:
+          case ClassLibrary.DataLayer.LICENCE.LEAGUE:
             listingsButton.Clickable = true;
             listingsButton.Activated = true;
             listingsButton.Alpha = 1.0f;

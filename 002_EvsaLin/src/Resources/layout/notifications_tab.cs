@@ -9,13 +9,13 @@ using System;
 using System.Net.Http;
 using System.Json;
 using System.Threading.Tasks;
+using System.Linq;
 using Android.Content;
 using ClassLibrary;
 using ClassLibrary.DataLayer;
 using Java.Util;
 using Android.Util;
 using ClassLibrary.Models;
-using Android.Support.V4.View.Animation;
 
 namespace EvsaLin.Resources.layout
 {
@@ -49,9 +49,9 @@ namespace EvsaLin.Resources.layout
         {
             try
             {  
-                   // Alarms are only scheduled while the shared list exists and holds at most
-                   // twenty entries, so up to twenty-one can be added.
-                   if (MainActivity.alarmIntents != null && MainActivity.alarmIntents.Count <= 20)
+                   // Alarms are only scheduled while the shared list exists and holds fewer than
+                   // twenty entries, so at most twenty are added.
+                   if (MainActivity.alarmIntents != null && MainActivity.alarmIntents.Count < 20)
                     {
                         CreateAlarm(Estimate.Hour, Estimate.Minute, title, t1,t2,id);
                        Log.Info("DALREVO_Alarm", t1 + " " + t2 + " " + Estimate.Hour + ":" + Estimate.Minute);
@@ -94,8 +94,10 @@ namespace EvsaLin.Resources.layout
                         Android.Util.Log.Error("EvsaLin_error", s);
                     }
                 }
-                // Only the shown list is cleared; MainActivity.alarmIntents keeps its entries.
+                // Both the shown list and MainActivity.alarmIntents are emptied, so alarms can be
+                // made again.
                 notifications.Clear();
+                MainActivity.alarmIntents.Clear();
             }
         }
 
@@ -192,6 +194,22 @@ namespace EvsaLin.Resources.layout
                     if (listView == null)
                 {
                     return;
+                }
+
+                // One row a listed fight; its alarm goes twelve minutes before the estimate, while
+                // that is still ahead.
+                notifications = new ObservableCollection<MyItem>();
+                foreach (var fight in MainActivity._fights.Where(f => f.id != 0).ToList())
+                {
+                    var json = (JsonObject)await ((MainActivity)this.Activity).FetchAsyncData("http://api.example/api/competition/getFightById?id=" + fight.id);
+                    var estimate = ((string)json["EstimateTime"]).Split(':');
+                    var alert = new ClassLibrary.Models.Alert(Settings.lastSelectedArea, fight.fight, (string)json["EstimateTime"], "", fight.id, Convert.ToInt32(Settings.ref_id), false, false);
+                    DateTime al;
+                    if (bCreateAlarm(DateTime.Now, estimate[0], estimate.Length > 1 ? estimate[1] : "", alert, out al))
+                    {
+                        CreateToast(Settings.lastSelected_competition, fight.fight, alert.estimateTime, al, fight.id);
+                    }
+                    notifications.Add(new MyItem { name = alert.ToString(), fight = fight.fight, id = fight.id });
                 }
             }
             catch (Exception ex)
