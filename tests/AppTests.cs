@@ -102,9 +102,11 @@ namespace Tests
             var saved = File.ReadAllText(Path.Combine(storage, "shared_prefs.json"));
             Assert.Contains("\"SelectedCountry\":\"Sweden\"", saved);
             Assert.Contains("\"jury\":\"3\"", saved);
-            var screen = Launch().Screen();
-            Assert.Contains("selectCountry: Sweden\nselectCity: Kristianstad\nselectDate: " + new DateTime(2026, 5, 17).ToShortDateString() + "\ncompetition: Kristianstad Open\nareas: 3\n", screen);
+            device = Launch();
+            Assert.Contains("selectCountry: Sweden\nselectCity: Kristianstad\nselectDate: " + new DateTime(2026, 5, 17).ToShortDateString() + "\ncompetition: Kristianstad Open\nareas: 3\n", device.Screen());
             Assert.Equal("7", Settings.ref_id);
+            // The second start stored nothing twice.
+            Assert.EndsWith("== dialog: Select Competition ==\n  0 Kristianstad Open\n", device.Do("tap competition"));
         }
 
         [Fact]

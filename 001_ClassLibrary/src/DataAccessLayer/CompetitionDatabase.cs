@@ -93,9 +93,9 @@ namespace ClassLibrary.DataAccessLayer
 		{	
 			lock (locker) {
 				using (database = new SQLiteConnection (path)) {
-                    // The country argument is not applied, so places from every country are
-                    // returned, sorted and without duplicates.
+                    // Places of the given country, sorted and without duplicates.
                     return (from l in (from x in database.Table<CompetitionItem>().ToList()
+                                       where x.country == country
                                        orderby x.place
                                        select x) select l.place).Distinct().ToList();
 				}
@@ -113,10 +113,10 @@ namespace ClassLibrary.DataAccessLayer
 		{			
 			lock (locker) {
 				using (database = new SQLiteConnection (path)) {
-                    // Only the city is matched and the country argument is ignored, so two
-                    // countries with a city of the same name give mixed results.
+                    // Both country and city are matched, so two countries with a city of the same
+                    // name are kept apart.
                     return (from l in
-                                (from i in database.Table<CompetitionItem>().ToList() where (i.place == city) orderby i.name select i)
+                                (from i in database.Table<CompetitionItem>().ToList() where (i.country == country && i.place == city) orderby i.name select i)
                             select new CompetitionMenuItem(l.name, l.ref_id)).ToList();
 				}
 			}
@@ -162,7 +162,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // Both start and end must fall in the year of tmpDate; an
                                     // event running from 30 Dec 2015 to 2 Jan 2016 matches neither
                                     // year.
-                                    case (int)Settings.SortOptions.sortbyyear:
+                                    case (int)SORTOPT.YEAR:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedContry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
@@ -173,7 +173,7 @@ namespace ClassLibrary.DataAccessLayer
 
                                     // Both start and end must lie in the same year and month as
                                     // tmpDate, so an event crossing a month boundary is excluded.
-                                    case (int)Settings.SortOptions.sortbymonth:
+                                    case (int)SORTOPT.MONTH:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedContry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
@@ -186,7 +186,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // Window of two days either side on the start date only; for
                                     // tmpDate 10 May, starts from 8 May 00:00 to 12 May 00:00
                                     // match, so 12 May 09:00 does not.
-                                    case (int)Settings.SortOptions.sortbytimeframe:
+                                    case (int)SORTOPT.DAY:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedContry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
@@ -240,9 +240,8 @@ namespace ClassLibrary.DataAccessLayer
 		{		
 			lock (locker) {
                 using (database = new SQLiteConnection(path)) {
-                    // The lambda is translated to SQL by SQLite-net; string.Compare equal to zero
-                    // means an exact match on ref_id.
-                    return database.Table<CompetitionItem>().FirstOrDefault(x => string.Compare(x.ref_id, id) == 0);
+                    // The lambda is translated to SQL by SQLite-net: an exact match on ref_id.
+                    return database.Table<CompetitionItem>().FirstOrDefault(x => x.ref_id == id);
                 }
 			}
 		}
@@ -392,15 +391,15 @@ namespace ClassLibrary.DataAccessLayer
 			try{
 				using(var dbConn = new SQLiteConnection(path))
 				{
-					var _t = (from i in dbConn.Table<Alert>().ToList() where 
+					var _t = (from i in dbConn.Table<AlertItem>().ToList() where 
 						(string.Compare(i.ref_id.ToString(), refID) == 0 && 
 							i.org_id == org_id) select i).ToList();
 
 					 if(_t.Count > 0)
 					{
-						// Only the first matching row is consulted, and only toasted1; toastNumber
-						// is not used.
-						return _t[0].toasted1 ? true : false;
+						// Only the first matching row is consulted; toastNumber 2 reads toasted2,
+						// any other number toasted1.
+						return (toastNumber == 2 ? _t[0].toasted2 : _t[0].toasted1) == 1;
 					}
 
 					return false;
@@ -423,17 +422,17 @@ namespace ClassLibrary.DataAccessLayer
 
 		public string GetAlertById(int refID, int id)
 		{
-			var _result = new List<Alert>();
+			var _result = new List<AlertItem>();
 			var _estimatetime = "";
 			// Returns null for zero arguments, but an empty string when no row matches or the
 			// query fails, so callers must check both.
 			if (refID == 0 || id == 0)
 				return null;
 			try{
-				var _sql = "SELECT * FROM Alert WHERE ref_id = ? AND org_id = ? LIMIT 0,1";
+				var _sql = "SELECT * FROM AlertItem WHERE ref_id = ? AND org_id = ? LIMIT 0,1";
 				using(var dbConn = new SQLiteConnection(path))
 				{
-					_result = dbConn.Query<Alert>(_sql, refID, id);
+					_result = dbConn.Query<AlertItem>(_sql, refID, id);
 
 				}
 
@@ -459,15 +458,15 @@ namespace ClassLibrary.DataAccessLayer
 		{
 			using(var dbConn = new SQLiteConnection(path))
 			{ 
-				// Only an exact Alert type is updated; any other type is silently ignored.
-				if(_t.GetType() == typeof(Alert)){
-				    Alert _cItem = (Alert)Convert.ChangeType(_t, typeof(Alert));
+				// Only an exact AlertItem type is updated; any other type is silently ignored.
+				if(_t.GetType() == typeof(AlertItem)){
+				    AlertItem _cItem = (AlertItem)Convert.ChangeType(_t, typeof(AlertItem));
 
 						try{
-							var _sql = "UPDATE Alert SET estimateTime= ? where org_id = ? AND ref_id = ?";
+							var _sql = "UPDATE AlertItem SET estimateTime= ? where org_id = ? AND ref_id = ?";
 							// Query is used to run the UPDATE; it returns no rows and the result
 							// is discarded.
-							dbConn.Query<Alert>(_sql, _cItem.estimateTime, _cItem.org_id, _cItem.ref_id);
+							dbConn.Query<AlertItem>(_sql, _cItem.estimateTime, _cItem.org_id, _cItem.ref_id);
 						}
 						catch(Exception e){
 							var a = e.Message + " " + e.StackTrace;
@@ -490,7 +489,7 @@ namespace ClassLibrary.DataAccessLayer
 			try{
 				using(var dbConn = new SQLiteConnection(path))
 				{ 
-					var _sql = "UPDATE Alert SET toasted1= ? where org_id = ? AND ref_id = ?";
+					var _sql = "UPDATE AlertItem SET toasted1= ? where org_id = ? AND ref_id = ?";
 										// The update runs in a transaction so the write commits as
 										// a single step.
 										dbConn.RunInTransaction (() =>

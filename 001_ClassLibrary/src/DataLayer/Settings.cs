@@ -63,12 +63,12 @@ namespace ClassLibrary.DataLayer
         }
 
         /// <summary>
-        /// Unlike Initialize, this sets empty labels and ref_id "" rather than "0". user must
+        /// Unlike Initialize, this sets empty labels; ref_id "0" means no competition. user must
         /// already exist or this throws.
         /// </summary>
         public static void Clear()
         {
-            ref_id = "";
+            ref_id = "0";
             lastSelected_country = "";
             lastSelected_city = "";
             lastSelected_competition = "";

@@ -31,11 +31,11 @@ namespace ClassLibrary.Models
         }
 
         /// <summary>
-        /// Always returns true; Compare holds the actual matching rule.
+        /// Answers by Compare, which holds the matching rule.
         /// </summary>
         public bool Equals(AlertListItem i1, AlertListItem i2)
         {
-            return true;
+            return Compare(i1, i2);
         }
 
         public int GetHashCode(AlertListItem i1)

@@ -18,10 +18,14 @@ namespace ClassLibrary.Models
         public User user { get; set; }
 
         /// <summary>
-        /// Clears nothing; to reset the profile, call user.Empty().
+        /// Resets cookie, cookie_name and status as the constructor does; user is kept, so to
+        /// reset the profile, call user.Empty().
         /// </summary>
         public void Empty()
         {
+            cookie = "";
+            cookie_name = "";
+            status = "";
         }
     }
 
