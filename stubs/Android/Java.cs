@@ -17,13 +17,12 @@ namespace Java.IO
     {
         public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
         public string AbsolutePath { get; }
-        public string Path => AbsolutePath;
     }
 }
 
 namespace Java.Util
 {
-    public enum CalendarField { Year, Month, Date, HourOfDay, Minute, Second, Millisecond }
+    public enum CalendarField { Year, Month, Date, HourOfDay, Minute }
 
     /// <summary>Local wall-clock calendar; Month is 0-based as in Java.</summary>
     public class Calendar : Java.Lang.Object
@@ -41,8 +40,6 @@ namespace Java.Util
                 case CalendarField.Date: time = t.AddDays(value - t.Day); break;
                 case CalendarField.HourOfDay: time = t.AddHours(value - t.Hour); break;
                 case CalendarField.Minute: time = t.AddMinutes(value - t.Minute); break;
-                case CalendarField.Second: time = t.AddSeconds(value - t.Second); break;
-                case CalendarField.Millisecond: time = t.AddMilliseconds(value - t.Millisecond); break;
             }
         }
 

@@ -8,7 +8,7 @@ using Android.Content;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
     public class View : Java.Lang.Object
     {
@@ -164,7 +164,6 @@ namespace Android.Widget
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public int Position { get; set; }
         }
     }
 
