@@ -202,8 +202,8 @@ namespace EvsaLin.Resources.layout
                 foreach (var fight in MainActivity._fights.Where(f => f.id != 0).ToList())
                 {
                     var json = (JsonObject)await ((MainActivity)this.Activity).FetchAsyncData("http://api.example/api/competition/getFightById?id=" + fight.id);
-                    var estimate = ((string)json["EstimateTime"]).Split(':');
                     var alert = new ClassLibrary.Models.Alert(Settings.lastSelectedArea, fight.fight, (string)json["EstimateTime"], "", fight.id, Convert.ToInt32(Settings.ref_id), false, false);
+                    var estimate = alert.estimateTime.Split(':');
                     DateTime al;
                     if (bCreateAlarm(DateTime.Now, estimate[0], estimate.Length > 1 ? estimate[1] : "", alert, out al))
                     {
