@@ -1,6 +1,7 @@
 // Stores competitions and one alert in a local SQLite file through ItemManager, then reads them back.
 // Usage: dotnet run --project 001_ClassLibrary/example -- DB_PATH COMPETITIONS_JSON [DATE [YEAR|MONTH|DAY]]
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -44,7 +45,7 @@ foreach (var country in countries)
     Console.WriteLine($"cities of {country}: " + string.Join(", ", cities));
     foreach (var city in cities)
     {
-        var found = manager.GetCompetitions(country, city, date);
+        var found = manager.GetCompetitions(country, city, date) ?? new List<CompetitionMenuItem>();
         Console.WriteLine($"  {city} on {date} by {Settings.sortopt}: " + string.Join(", ", found.Select(m => m.name + " (" + m.ref_id + ")")));
     }
 }
