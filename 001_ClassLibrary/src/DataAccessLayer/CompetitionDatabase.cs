@@ -29,8 +29,7 @@ namespace ClassLibrary.DataAccessLayer
 
         public CompetitionDatabase (SQLiteConnection conn, string path)
 		{
-			// Any failure while creating the tables is swallowed, so the object is still built and
-			// later calls fail only when they open the file. The conn argument is never used.
+			// A failure while creating the tables reaches the caller. The conn argument is never used.
 			try {
 				this.path = path;
                 // The connection is disposed when the block ends, so the field holds a closed
@@ -41,6 +40,7 @@ namespace ClassLibrary.DataAccessLayer
                 }
 			} catch (Exception e ) {
 				var a = e.Message; 
+				throw;
 			}
 		}
 
@@ -280,9 +280,10 @@ namespace ClassLibrary.DataAccessLayer
 					return item.id;
 				} else {
 					using (database = new SQLiteConnection (path)) {
-						// Insert returns the number of rows added, not the new key; the generated
-						// id is set on item by SQLite-net.
-						return database.Insert (item);
+						// Insert returns the number of rows added; the new key is set on item by
+						// SQLite-net, and that is returned.
+						database.Insert (item);
+						return item.id;
 					}
 				}
 			}
@@ -305,7 +306,8 @@ namespace ClassLibrary.DataAccessLayer
 					return item.id;
 				} else {
 					using (database = new SQLiteConnection (path)) {
-						return database.Insert (item);
+						database.Insert (item);
+						return item.id;
 					}
 				}
 			}
@@ -470,6 +472,7 @@ namespace ClassLibrary.DataAccessLayer
 						}
 						catch(Exception e){
 							var a = e.Message + " " + e.StackTrace;
+							throw;
 						}
 				}
 			}
@@ -500,6 +503,7 @@ namespace ClassLibrary.DataAccessLayer
 			}
 			catch(Exception e){
 				var a = e.Message+ " " + e.StackTrace;
+				throw;
 			}
 		}
 
@@ -534,7 +538,7 @@ namespace ClassLibrary.DataAccessLayer
 						AlertItem _aItem = (AlertItem)Convert.ChangeType(_t, typeof(AlertItem));
 						try{
 							// Same org_id rule for alerts; the named "no elements" message is
-							// ignored, and every other error is also swallowed.
+							// ignored, and every other error reaches the caller.
 							if ((from o in (dbConn.Table<AlertItem>().ToList()) where o.org_id == _aItem.org_id select o)
 								.ToList().Count == 0) {
 								dbConn.RunInTransaction(() =>
@@ -546,6 +550,7 @@ namespace ClassLibrary.DataAccessLayer
 						catch(Exception e){
 							if(e.Message.CompareTo("Sequence contains no elements") != 0){
 							var a = e.Message;
+							throw;
 							}
 						}
 
