@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.Json;
+using System.Threading;
 using Android.Host;
 using ClassLibrary.DataLayer;
 using ClassLibrary.Models;
@@ -122,6 +125,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AFilterPickedWhileALoadRunsGetsTheListAlone()
+        {
+            var device = Launch();
+            ChooseCompetition(device);
+            var tab = (listings_tab)((MainActivity)device.Activity).SupportFragmentManager.Fragments[2];
+            List<int> added = null;
+            // At the first row of "Coming", "All" is picked while the next "Coming" row is fetched.
+            NotifyCollectionChangedEventHandler pick = (s, e) =>
+            {
+                if (e.Action == NotifyCollectionChangedAction.Add && added == null)
+                {
+                    added = new List<int>();
+                    SynchronizationContext.Current.Post(_ => tab.OnMenuItemClicked(device.Activity, 0), null);
+                }
+                else if (e.Action == NotifyCollectionChangedAction.Add)
+                    added.Add(((MyItem)e.NewItems[0]).id);
+            };
+            MainActivity._fights.CollectionChanged += pick;
+            try
+            {
+                device.Do("menu 1");
+            }
+            finally
+            {
+                MainActivity._fights.CollectionChanged -= pick;
+            }
+            Assert.Equal(new[] { 101, 102, 103, 104, 105, 106, 107, 108 }, added);
+            Assert.Equal(added, MainActivity._fights.Select(f => f.id));
+        }
+
+        [Fact]
         public void EndedFilterShowsResultsAndWinners()
         {
             var device = Launch();
@@ -173,6 +207,7 @@ namespace Tests
 
             Assert.DoesNotContain("  0 ", device.Do("tap deleteNotifications"));
             Assert.Equal("alarms: 0\n", device.Do("alarms"));
+            Assert.Empty(MainActivity.alarmIntents);
             device.Do("tap editButton");
             Assert.StartsWith("alarms: 4\n", device.Do("alarms"));
         }
@@ -198,11 +233,13 @@ namespace Tests
         {
             var device = Launch();
             var tab = (notifications_tab)((MainActivity)device.Activity).SupportFragmentManager.Fragments[3];
+            var tomorrow = DateTime.Now.AddDays(1);
             for (var id = 1; id <= 25; id++)
-                tab.CreateToast("t", "fight", id.ToString(), DateTime.Now.AddHours(1), id);
+                tab.CreateToast("t", "fight", id.ToString(), tomorrow, id);
 
             Assert.Equal(20, MainActivity.alarmIntents.Count);
-            Assert.StartsWith("alarms: 20\n", device.Do("alarms"));
+            // Each alarm is set on its own day.
+            Assert.StartsWith("alarms: 20\n  " + tomorrow.ToString("yyyy-MM-dd HH:mm") + " ", device.Do("alarms"));
         }
     }
 }

@@ -201,11 +201,11 @@ namespace EvsaLin.Resources.layout
       }
       try
       {
-        CancellationTokenSource cts = new CancellationTokenSource();
+        // The field keeps the source, so a filter picked from the menu cancels this load.
+        cts = new CancellationTokenSource();
         // This call is not awaited, so the fetch continues in the background after OnAttach
         // returns. Only exceptions thrown before its first await reach this catch.
         GetFightList(input, cts.Token, item);
-        cts = null;
       }
       catch (System.OperationCanceledException e)
       {
@@ -463,8 +463,8 @@ namespace EvsaLin.Resources.layout
         }
 
         JsonValue json = null;
-        // The names go into the query unencoded, so a space or '&' in a name changes the query.
-        var myString = "http://api.example/api/competition/getFightIds?ref_id=" + Settings.ref_id + "&_type=" + _type + "&team=" + teamnumber + "&fname=" + firstname + "&lname=" + lastname;
+        // The names are encoded, so a space or '&' in a name stays part of it.
+        var myString = "http://api.example/api/competition/getFightIds?ref_id=" + Settings.ref_id + "&_type=" + _type + "&team=" + teamnumber + "&fname=" + Uri.EscapeDataString(firstname) + "&lname=" + Uri.EscapeDataString(lastname);
 
         json = await ((MainActivity)(this.Activity)).FetchAsyncData(myString);
 
@@ -717,10 +717,12 @@ namespace EvsaLin.Resources.layout
               {
                 try
                 {
-                  // Cancellation is checked before each item. A cancel clears the partial list
-                  // rather than leaving it half-filled.
+                  // Cancellation is checked before and after each item. A cancel stops the loop and
+                  // leaves the list to the load that cancelled it, which clears it once its ids
+                  // arrive.
                   ct.ThrowIfCancellationRequested();
                   MyItem = await GetItem(ids[i], (int)Settings.selected_fight_filter, ct);
+                  ct.ThrowIfCancellationRequested();
                   // A failed item still takes a row, so the list keeps one row per returned id.
                   if (MyItem.id == 0)
                   {
@@ -735,8 +737,6 @@ namespace EvsaLin.Resources.layout
                 catch (System.OperationCanceledException e)
                 {
                   var msg = e.Message;
-                  MainActivity._fights.Clear();
-                  NotifyUpdate();
                   break;
                 }
               }

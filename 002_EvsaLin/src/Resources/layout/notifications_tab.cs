@@ -53,7 +53,7 @@ namespace EvsaLin.Resources.layout
                    // twenty entries, so at most twenty are added.
                    if (MainActivity.alarmIntents != null && MainActivity.alarmIntents.Count < 20)
                     {
-                        CreateAlarm(Estimate.Hour, Estimate.Minute, title, t1,t2,id);
+                        CreateAlarm(Estimate, title, t1,t2,id);
                        Log.Info("DALREVO_Alarm", t1 + " " + t2 + " " + Estimate.Hour + ":" + Estimate.Minute);
                     }
             }
@@ -219,7 +219,7 @@ namespace EvsaLin.Resources.layout
             }
         }
 
-        public void CreateAlarm(int hours, int minutes,string title, string t1, string t2, int id)
+        public void CreateAlarm(DateTime alarm,string title, string t1, string t2, int id)
         {
             try
             {
@@ -235,17 +235,16 @@ namespace EvsaLin.Resources.layout
 
                  MainActivity.alarmManager = (AlarmManager)Application.Context.GetSystemService(Context.AlarmService);
 
-                // Only year, month, day, hour and minute are set; seconds and milliseconds keep
-                // their current values, and the date is always today rather than the estimate's
-                // date.
+                // Only year, month, day, hour and minute are set, all from the alarm's own time;
+                // seconds and milliseconds keep their current values.
                 Calendar calendar = Calendar.Instance;
-                calendar.Set(CalendarField.Year, System.DateTime.Now.Year);
+                calendar.Set(CalendarField.Year, alarm.Year);
                 // Java Calendar months start at 0, while .NET months start at 1, hence the minus
                 // one.
-                calendar.Set(CalendarField.Month, System.DateTime.Now.Month - 1);
-                calendar.Set(CalendarField.Date, System.DateTime.Now.Day);
-                calendar.Set(CalendarField.HourOfDay, hours);
-                calendar.Set(CalendarField.Minute, minutes);
+                calendar.Set(CalendarField.Month, alarm.Month - 1);
+                calendar.Set(CalendarField.Date, alarm.Day);
+                calendar.Set(CalendarField.HourOfDay, alarm.Hour);
+                calendar.Set(CalendarField.Minute, alarm.Minute);
 
                 // RtcWakeup uses wall-clock time and wakes the device; a time already past makes
                 // the alarm fire right away.
@@ -258,6 +257,8 @@ namespace EvsaLin.Resources.layout
             catch (Exception ex)
             {
             string m = ex.Message;
+            // CreateToast logs the failure instead of the alarm.
+            throw;
             }
         }
 
@@ -343,7 +344,7 @@ namespace EvsaLin.Resources.layout
             catch (Exception ex)
             {
                 string s = ex.Message;
-
+                Android.Util.Log.Error("EvsaLin_error", s);
             }
         }
 
@@ -359,6 +360,14 @@ namespace EvsaLin.Resources.layout
             {
                 String s = ex.Message;
             }
+        }
+
+        public override void OnDestroy()
+        {
+            // The static view and adapter hold this tab's activity: released with the tab.
+            notificationView = null;
+            myListAdapter = null;
+            base.OnDestroy();
         }
 
         public override void OnAttach(Android.Content.Context context)
