@@ -1,5 +1,5 @@
 // Stores competitions and one alert in a local SQLite file through ItemManager, then reads them back.
-// Usage: dotnet run --project 001_ClassLibrary/example -- DB_PATH COMPETITIONS_JSON [DATE [YEAR|MONTH|DAY]]
+// Usage: dotnet run --project ClassLibrary/example -- DB_PATH COMPETITIONS_JSON [DATE [YEAR|MONTH|DAY]]
 using System;
 using System.Collections.Generic;
 using System.IO;
