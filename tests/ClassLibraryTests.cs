@@ -32,9 +32,9 @@ namespace Tests
         public void Store_SavesGetsListsAndDeletes()
         {
             var c = Item("France", "Paris", "Open", 1);
-            store.SaveCopetitionItem(c);
+            store.SaveCompetitionItem(c);
             c.name = "Open 2";
-            Assert.Equal(c.id, store.SaveCopetitionItem(c)); // a known id updates in place
+            Assert.Equal(c.id, store.SaveCompetitionItem(c)); // a known id updates in place
             Assert.Equal("Open 2", store.GetCompetition("r1").name);
             Assert.Single(store.GetCompetitions());
 
@@ -43,9 +43,9 @@ namespace Tests
             Assert.Equal("10:30", store.GetAlert(a.id).estimateTime);
             Assert.Single(store.GetAlerts());
 
-            Assert.Equal(0, store.DeleteTask(c.id, 3)); // unknown type deletes nothing
-            Assert.Equal(1, store.DeleteTask(a.id, 1));
-            Assert.Equal(1, store.DeleteTask(c.id, 2));
+            Assert.Equal(0, store.DeleteItem(c.id, 3)); // unknown type deletes nothing
+            Assert.Equal(1, store.DeleteItem(a.id, 1));
+            Assert.Equal(1, store.DeleteItem(c.id, 2));
             Assert.Empty(store.GetAlerts());
             Assert.Empty(store.GetCompetitions());
             Assert.Null(store.GetCompetition("r1"));
@@ -183,7 +183,7 @@ namespace Tests
         public void FightPageInfo_FormatsWinnerEndTypeAndFightNumber()
         {
             Assert.Equal(new[] { "Tie", "Blue", "Red", "Red" }, new[] { 0, 1, 2, -1 }.Select(FightPageInfo.WinnerToString));
-            Assert.Equal(new[] { "(KO)", "(DSQ)", "", "", "" }, new[] { "K", "X", "", null, "Z" }.Select(FightPageInfo.OpcaveToString));
+            Assert.Equal(new[] { "(KO)", "(DSQ)", "", "", "" }, new[] { "K", "X", "", null, "Z" }.Select(FightPageInfo.OpgaveToString));
             Assert.Equal(new[] { "53", "153", "53.B", "153.B", "", "" }, new[] { "05:3", "15:3", "05B3", "15B3", "5", null }.Select(FightPageInfo.ConstructFightNumber));
         }
 

@@ -147,7 +147,7 @@ namespace EvsaLin.Resources.layout
     private bool bIsFetchingList { set; get; }
     private CancellationTokenSource cts { get; set; }
 
-    public bool Cancled { set; get; }
+    public bool Cancelled { set; get; }
 
     public override void OnStart()
     {
@@ -423,7 +423,7 @@ namespace EvsaLin.Resources.layout
             append = ", Red";
 
           if (string.Compare("1", Winner) == 0 || string.Compare("2", Winner) == 0)
-            append = append + " " + FightPageInfo.OpcaveToString(ConstructJsonValue("Opgave", oneObject));
+            append = append + " " + FightPageInfo.OpgaveToString(ConstructJsonValue("Opgave", oneObject));
         }
 
         mystring += " vs ";
@@ -544,7 +544,7 @@ namespace EvsaLin.Resources.layout
               // item then stays at id 0.
               combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
               fightJson.TryGetValue("Opgave", out json);
-              combined = combined + " " + FightPageInfo.OpcaveToString(((object)json).ToString().Replace("\"", ""));
+              combined = combined + " " + FightPageInfo.OpgaveToString(((object)json).ToString().Replace("\"", ""));
               break;
             }
 
@@ -557,7 +557,7 @@ namespace EvsaLin.Resources.layout
               combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
 
               fightJson.TryGetValue("Opgave", out json);
-              combined = combined + " " + FightPageInfo.OpcaveToString(((object)json).ToString().Replace("\"", ""));
+              combined = combined + " " + FightPageInfo.OpgaveToString(((object)json).ToString().Replace("\"", ""));
               break;
             }
 
@@ -667,7 +667,7 @@ namespace EvsaLin.Resources.layout
         String CompetitorFirstName = "";
         String CompetitorLastName = "";
 
-        Cancled = false;
+        Cancelled = false;
 
         try
         {

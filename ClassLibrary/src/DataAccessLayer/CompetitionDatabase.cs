@@ -125,12 +125,12 @@ namespace ClassLibrary.DataAccessLayer
         /// <summary>
         /// Gets A list of competitions from the local database
         /// </summary>
-        /// <param name="lastSelectedContry"></param>
+        /// <param name="lastSelectedCountry"></param>
         /// <param name="lastSelectedPlace"></param>
         /// <param name="tmpDate"></param>
         /// <returns></returns>
 
-        public List<CompetitionMenuItem> GetCompetitions(string lastSelectedContry, string lastSelectedPlace, string tmpDate = "")
+        public List<CompetitionMenuItem> GetCompetitions(string lastSelectedCountry, string lastSelectedPlace, string tmpDate = "")
         {
             List<CompetitionMenuItem> list = null;
             // The sort option is read once before the lock, so a change made during the query does
@@ -142,7 +142,7 @@ namespace ClassLibrary.DataAccessLayer
                 {
                     // When either country or place is null or empty, no query runs and the method
                     // returns null.
-                    if (!string.IsNullOrEmpty(lastSelectedContry) && !string.IsNullOrEmpty(lastSelectedPlace))
+                    if (!string.IsNullOrEmpty(lastSelectedCountry) && !string.IsNullOrEmpty(lastSelectedPlace))
                     {
                         using (var conn = new SQLiteConnection(path))
                         {
@@ -151,7 +151,7 @@ namespace ClassLibrary.DataAccessLayer
                             if (string.IsNullOrEmpty(tmpDate))
                             {
                                 list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
-                                                   where (a.country.CompareTo(lastSelectedContry) == 0 && a.place.CompareTo(lastSelectedPlace) == 0)
+                                                   where (a.country.CompareTo(lastSelectedCountry) == 0 && a.place.CompareTo(lastSelectedPlace) == 0)
                                                    select a) select new CompetitionMenuItem(i.name, i.ref_id)).ToList();
                             }
                             else
@@ -164,7 +164,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // year.
                                     case (int)SORTOPT.YEAR:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
-                                                           where (a.country.CompareTo(lastSelectedContry) == 0 &&
+                                                           where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
                                                            DateTime.Parse(a.startDate).Year == DateTime.Parse(tmpDate).Year &&
                                                            DateTime.Parse(a.endDate).Year == DateTime.Parse(tmpDate).Year)
@@ -175,7 +175,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // tmpDate, so an event crossing a month boundary is excluded.
                                     case (int)SORTOPT.MONTH:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
-                                                           where (a.country.CompareTo(lastSelectedContry) == 0 &&
+                                                           where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
                                                            DateTime.Parse(a.startDate).Year == DateTime.Parse(tmpDate).Year &&
                                                            DateTime.Parse(a.endDate).Year == DateTime.Parse(tmpDate).Year &&
@@ -188,7 +188,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // match, so 12 May 09:00 does not.
                                     case (int)SORTOPT.DAY:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
-                                                           where (a.country.CompareTo(lastSelectedContry) == 0 &&
+                                                           where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
                                                            DateTime.Parse(a.startDate) >= DateTime.Parse(tmpDate).AddDays(-2) &&
                                                            DateTime.Parse(a.startDate) <= DateTime.Parse(tmpDate).AddDays(2))
@@ -267,7 +267,7 @@ namespace ClassLibrary.DataAccessLayer
         /// <param name="item"></param>
         /// <returns></returns>
 
-		public int SaveCopetitionItem (CompetitionItem item)
+		public int SaveCompetitionItem (CompetitionItem item)
 		{		
 			lock (locker) {
 				

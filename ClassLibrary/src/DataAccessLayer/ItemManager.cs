@@ -72,9 +72,9 @@ namespace ClassLibrary.DataAccessLayer
         /// </summary>
         /// <param name="item"></param>
         /// <returns></returns>
-		public int SaveCopetitionItem (CompetitionItem item)
+		public int SaveCompetitionItem (CompetitionItem item)
 		{
-			return repository.SaveCopetitionItem (item);
+			return repository.SaveCompetitionItem (item);
 		}
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace ClassLibrary.DataAccessLayer
         /// <param name="type"></param>
         /// <returns></returns>
 
-		public int DeleteTask (int id, int type)
+		public int DeleteItem (int id, int type)
 		{
 			return repository.DeleteItem (id, type);
 		}
@@ -131,8 +131,8 @@ namespace ClassLibrary.DataAccessLayer
 
 		public Counts GetCounts (string db_path)
 		{
-			// Uses the repository's Getcounts with the given path.
-			return repository.Getcounts (db_path);
+			// Uses the repository's GetCounts with the given path.
+			return repository.GetCounts (db_path);
 		}
 
         /// <summary>

@@ -39,9 +39,9 @@ namespace ClassLibrary.DataAccessLayer
             return db.GetAlerts();
         }
 
-        public int SaveCopetitionItem(CompetitionItem item)
+        public int SaveCompetitionItem(CompetitionItem item)
         {
-            return db.SaveCopetitionItem(item);
+            return db.SaveCompetitionItem(item);
         }
         public int SaveAlertItem(AlertItem item)
         {
@@ -61,7 +61,7 @@ namespace ClassLibrary.DataAccessLayer
         {
             db.SafeInsert(_t, db_path);
         }
-        public Counts Getcounts(String db_path)
+        public Counts GetCounts(String db_path)
         {
             return db.GetCounts(db_path);
         }
@@ -83,9 +83,9 @@ namespace ClassLibrary.DataAccessLayer
         /// An empty tmpDate is the default, so calls without a date use this overload's
         /// empty-string case.
         /// </summary>
-        public List<CompetitionMenuItem> GetCompetitions(string lastSelectedContry, string lastSelectedPlace, string tmpDate = "")
+        public List<CompetitionMenuItem> GetCompetitions(string lastSelectedCountry, string lastSelectedPlace, string tmpDate = "")
         {
-            return db.GetCompetitions(lastSelectedContry, lastSelectedPlace, tmpDate);
+            return db.GetCompetitions(lastSelectedCountry, lastSelectedPlace, tmpDate);
         }
         public Boolean GetToastedFlag(int toastNumber, int org_id, String refID)
         {

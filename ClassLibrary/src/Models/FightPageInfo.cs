@@ -69,7 +69,7 @@ namespace ClassLibrary.Models
         }
 
         // Check end type
-        public static string OpcaveToString(string op)
+        public static string OpgaveToString(string op)
         {
             // Null or empty returns "" here, so the "" case in the switch below is never reached.
             if (string.IsNullOrEmpty(op))
