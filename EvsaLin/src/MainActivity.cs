@@ -45,7 +45,7 @@ namespace EvsaLin
 
         public ViewPager pager;
         // True while the activity is resumed.
-        public bool MyBoolean;
+        public bool bIsResumed;
         ItemManager itemManager;
         string dbPath;
 
@@ -68,12 +68,12 @@ namespace EvsaLin
         protected override void OnResume()
         {
             base.OnResume();
-            MyBoolean = true;
+            bIsResumed = true;
         }
 
         protected override void OnPause()
         {
-            MyBoolean = false;
+            bIsResumed = false;
             base.OnPause();
         }
 

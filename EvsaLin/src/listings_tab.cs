@@ -162,10 +162,10 @@ namespace EvsaLin.Resources.layout
       {
 
         // Filters up to NONE in enum order do not reload here. Loading also waits until
-        // MainActivity.MyBoolean is set.
+        // MainActivity.bIsResumed is set.
         if (Settings.selected_fight_filter > FIGHT_FILTER.NONE)
         {
-          if (!((MainActivity)(this.Activity)).MyBoolean)
+          if (!((MainActivity)(this.Activity)).bIsResumed)
           {
             base.OnResume();
             return;
@@ -194,7 +194,7 @@ namespace EvsaLin.Resources.layout
       }
       var item = GetFightSelectionFromSettings();
       var input = GetFightSelection(item);
-      if (!((MainActivity)(this.Activity)).MyBoolean)
+      if (!((MainActivity)(this.Activity)).bIsResumed)
       {
         base.OnAttach(context);
         return;
@@ -630,11 +630,11 @@ namespace EvsaLin.Resources.layout
       try
       {
         // Handling UI performance ..
-        var climberActivity = (MainActivity)this.Activity;
-        if (climberActivity != null)
+        var mainActivity = (MainActivity)this.Activity;
+        if (mainActivity != null)
         {
           // Skips the fetch unless the pager is on page 2.
-          if (climberActivity.pager.CurrentItem != 2)
+          if (mainActivity.pager.CurrentItem != 2)
           {
             return false;
           }
@@ -711,9 +711,9 @@ namespace EvsaLin.Resources.layout
             try
             {
               MyItem MyItem = null;
-              // When MainActivity.MyBoolean turns false mid-loop, the list is emptied and the loop
+              // When MainActivity.bIsResumed turns false mid-loop, the list is emptied and the loop
               // stops.
-              if (climberActivity.MyBoolean)
+              if (mainActivity.bIsResumed)
               {
                 try
                 {
