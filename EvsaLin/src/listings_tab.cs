@@ -520,31 +520,31 @@ namespace EvsaLin.Resources.layout
 
               combined += ConstructNames(fightJson, 1);
               fightJson.TryGetValue("EstimateTime", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("FightType", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              combined = combined + " " + json.ToString().Replace("\"", "");
               break;
             }
           case ClassLibrary.DataLayer.FIGHT_FILTER.COMING:
             {
               combined += ConstructNames(fightJson, 2);
               fightJson.TryGetValue("EstimateTime", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("FightType", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              combined = combined + " " + json.ToString().Replace("\"", "");
               break;
             }
           case ClassLibrary.DataLayer.FIGHT_FILTER.ENDED:
             {
               combined += ConstructNames(fightJson, 3);
               fightJson.TryGetValue("FightTime", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "") + ", ";
+              combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("Winner", out json);
               // Winner must be numeric here. Int32.Parse throws on anything else, and the whole
               // item then stays at id 0.
-              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
+              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(json.ToString().Replace("\"", "")));
               fightJson.TryGetValue("Opgave", out json);
-              combined = combined + " " + FightPageInfo.OpgaveToString(((object)json).ToString().Replace("\"", ""));
+              combined = combined + " " + FightPageInfo.OpgaveToString(json.ToString().Replace("\"", ""));
               break;
             }
 
@@ -552,12 +552,12 @@ namespace EvsaLin.Resources.layout
             {
               combined += ConstructNames(fightJson, 5);
               fightJson.TryGetValue("EstimateTime", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              combined = combined + " " + json.ToString().Replace("\"", "");
               fightJson.TryGetValue("Winner", out json);
-              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(((object)json).ToString().Replace("\"", "")));
+              combined = combined + " " + FightPageInfo.WinnerToString(Int32.Parse(json.ToString().Replace("\"", "")));
 
               fightJson.TryGetValue("Opgave", out json);
-              combined = combined + " " + FightPageInfo.OpgaveToString(((object)json).ToString().Replace("\"", ""));
+              combined = combined + " " + FightPageInfo.OpgaveToString(json.ToString().Replace("\"", ""));
               break;
             }
 
@@ -565,7 +565,7 @@ namespace EvsaLin.Resources.layout
             {
               combined += ConstructNames(fightJson, 4);
               fightJson.TryGetValue("EstimateTime", out json);
-              combined = combined + " " + ((object)json).ToString().Replace("\"", "");
+              combined = combined + " " + json.ToString().Replace("\"", "");
               break;
             }
         }
@@ -576,7 +576,7 @@ namespace EvsaLin.Resources.layout
         // part.
         item.fight = FightPageInfo.ConstructFightNumber((string)jsonFightNumber);
         item.name = item.fight + " " + combined;
-        item.id = Convert.ToInt32(((object)jsonId).ToString());
+        item.id = Convert.ToInt32(jsonId.ToString());
       }
       catch (System.Exception ex)
       {
@@ -701,7 +701,7 @@ namespace EvsaLin.Resources.layout
 
         if (count > 0)
         {
-          lv = (ListView)((Activity)(this.Activity)).FindViewById(Resource.Id.lvCompanies);
+          lv = (ListView)this.Activity.FindViewById(Resource.Id.lvCompanies);
           // The list is cleared only after ids have arrived, so the old rows stay visible while
           // the id request runs.
           MainActivity._fights.Clear();

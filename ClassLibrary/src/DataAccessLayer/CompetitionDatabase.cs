@@ -135,7 +135,7 @@ namespace ClassLibrary.DataAccessLayer
             List<CompetitionMenuItem> list = null;
             // The sort option is read once before the lock, so a change made during the query does
             // not affect this call.
-            int _sortopt = (int)Settings.sortopt;
+            var _sortopt = Settings.sortopt;
             try
             {
                 lock (locker)
@@ -162,7 +162,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // Both start and end must fall in the year of tmpDate; an
                                     // event running from 30 Dec 2015 to 2 Jan 2016 matches neither
                                     // year.
-                                    case (int)SORTOPT.YEAR:
+                                    case SORTOPT.YEAR:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
@@ -173,7 +173,7 @@ namespace ClassLibrary.DataAccessLayer
 
                                     // Both start and end must lie in the same year and month as
                                     // tmpDate, so an event crossing a month boundary is excluded.
-                                    case (int)SORTOPT.MONTH:
+                                    case SORTOPT.MONTH:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&
@@ -186,7 +186,7 @@ namespace ClassLibrary.DataAccessLayer
                                     // Window of two days either side on the start date only; for
                                     // tmpDate 10 May, starts from 8 May 00:00 to 12 May 00:00
                                     // match, so 12 May 09:00 does not.
-                                    case (int)SORTOPT.DAY:
+                                    case SORTOPT.DAY:
                                         list = (from i in (from a in conn.Table<CompetitionItem>().ToList()
                                                            where (a.country.CompareTo(lastSelectedCountry) == 0 &&
                                                            a.place.CompareTo(lastSelectedPlace) == 0 &&

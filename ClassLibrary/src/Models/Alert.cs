@@ -26,7 +26,7 @@ namespace ClassLibrary.Models
         }
         public override string ToString ()
         {
-            return "- Area: " + area + " | FN: " + fightNumber + " | est: " + estimateTime + " | Alarm: " + alertTime + " "; ;
+            return "- Area: " + area + " | FN: " + fightNumber + " | est: " + estimateTime + " | Alarm: " + alertTime + " ";
         }
 
         /// <summary>

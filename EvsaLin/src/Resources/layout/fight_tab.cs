@@ -123,8 +123,8 @@ namespace EvsaLin.Resources.layout
     /// </summary>
     public override void OnResume()
     {
-      Android.Widget.ImageView iv = (Android.Widget.ImageView)Activity.FindViewById(Resource.Id.imageViewBlue2); ;
-      Android.Widget.ImageView iv2 = (Android.Widget.ImageView)Activity.FindViewById(Resource.Id.imageViewBlue3); ;
+      Android.Widget.ImageView iv = (Android.Widget.ImageView)Activity.FindViewById(Resource.Id.imageViewBlue2);
+      Android.Widget.ImageView iv2 = (Android.Widget.ImageView)Activity.FindViewById(Resource.Id.imageViewBlue3);
 
 
       iv.Invalidate();

@@ -321,7 +321,7 @@ namespace EvsaLin.Resources.layout
                 // when it has not been set.
                 if (notificationView == null)
                 {
-                    view = ((Activity)this.Activity).FindViewById<View>(Resource.Id.listNotificationView);
+                    view = this.Activity.FindViewById<View>(Resource.Id.listNotificationView);
                 }
                 else
                 {
