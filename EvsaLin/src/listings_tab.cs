@@ -69,16 +69,13 @@ namespace EvsaLin
 
     public override Java.Lang.Object GetItem(int position)
     {
-      var item = _list[position];
       // BaseAdapter must return a Java object, so the managed item is wrapped.
-      var wrapper = new Android.JU.JavaObjectWrapper<MyItem> { Obj = item };
-      return wrapper;
+      return new Android.JU.JavaObjectWrapper<MyItem> { Obj = _list[position] };
     }
 
     public MyItem GetMyItem(int position)
     {
-      var item = _list[position];
-      return item;
+      return _list[position];
     }
 
     public override long GetItemId(int position)
@@ -118,9 +115,8 @@ namespace EvsaLin
           idTextView.SetText("0", TextView.BufferType.Normal);
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var message = ex.Message;
       }
       return view;
     }
@@ -178,9 +174,8 @@ namespace EvsaLin.Resources.layout
         }
         base.OnResume();
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
     }
 
@@ -207,9 +202,8 @@ namespace EvsaLin.Resources.layout
         // returns. Only exceptions thrown before its first await reach this catch.
         GetFightList(input, cts.Token, item);
       }
-      catch (System.OperationCanceledException e)
+      catch (System.OperationCanceledException)
       {
-        var msg = e.Message;
         MainActivity._fights.Clear();
         NotifyUpdate();
         cts = null;
@@ -237,9 +231,8 @@ namespace EvsaLin.Resources.layout
 
         ((MainActivity)(this.Activity)).pager.SetCurrentItem(1, true);
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
     }
 
@@ -265,9 +258,8 @@ namespace EvsaLin.Resources.layout
         }
         return view;
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
       return null;
     }
@@ -278,9 +270,8 @@ namespace EvsaLin.Resources.layout
       {
         var spinner = (Spinner)sender;
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
     }
 
@@ -320,9 +311,8 @@ namespace EvsaLin.Resources.layout
 
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
 
       return mystring;
@@ -344,14 +334,12 @@ namespace EvsaLin.Resources.layout
         var firstName = ConstructJsonValue("Name", oneObject);
 
         var begin_time = ConstructJsonValue("EstimateTime", oneObject);
-        var number = ConstructJsonValue("fightNumber", oneObject);
 
         mystring = lastName + " " + firstName + " " + begin_time;
 
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
 
       return mystring;
@@ -439,9 +427,8 @@ namespace EvsaLin.Resources.layout
           mystring += lastname2;
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
       // The winner part is appended after both names, not between them.
       return mystring + append;
@@ -486,9 +473,8 @@ namespace EvsaLin.Resources.layout
           }
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
 
       return res;
@@ -578,9 +564,8 @@ namespace EvsaLin.Resources.layout
         item.name = item.fight + " " + combined;
         item.id = Convert.ToInt32(jsonId.ToString());
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
 
       return item;
@@ -614,9 +599,8 @@ namespace EvsaLin.Resources.layout
           lv.RefreshDrawableState();
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
     }
 
@@ -682,9 +666,8 @@ namespace EvsaLin.Resources.layout
             CompetitorLastName = Settings.defaultSelected_competitor.Split(' ')[1];
           }
         }
-        catch (System.Exception ex)
+        catch (System.Exception)
         {
-          var msg = ex.Message;
         }
 
         //  0 => all, otherwise team number
@@ -734,9 +717,8 @@ namespace EvsaLin.Resources.layout
                   MainActivity._fights.Add(MyItem);
                   NotifyUpdate();
                 }
-                catch (System.OperationCanceledException e)
+                catch (System.OperationCanceledException)
                 {
-                  var msg = e.Message;
                   break;
                 }
               }
@@ -747,9 +729,8 @@ namespace EvsaLin.Resources.layout
                 return true;
               }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-              var msg = ex.Message;
             }
           }
         }
@@ -759,9 +740,8 @@ namespace EvsaLin.Resources.layout
           NotifyUpdate();
         }
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
       }
 
       return true;
@@ -876,14 +856,13 @@ namespace EvsaLin.Resources.layout
             }
 
             cts = new CancellationTokenSource();
-            var result = await GetFightList(t, cts.Token, ((FIGHT_FILTER)(position + 1)));
+            await GetFightList(t, cts.Token, ((FIGHT_FILTER)(position + 1)));
           }
           catch (System.OperationCanceledException)
           {
           }
-          catch (System.Exception ex)
+          catch (System.Exception)
           {
-            var msg = ex.Message;
             MainActivity._fights.Clear();
             NotifyUpdate();
             cts = null;
@@ -897,9 +876,8 @@ namespace EvsaLin.Resources.layout
         NotifyUpdate();
         return;
       }
-      catch (System.Exception ex)
+      catch (System.Exception)
       {
-        var msg = ex.Message;
         return;
       }
     }

@@ -57,10 +57,9 @@ namespace Android.OS
     {
     }
 
-    /// <summary>Both storage folders are the device's storage folder.</summary>
+    /// <summary>The data folder is the device's storage folder.</summary>
     public static class Environment
     {
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Android.Host.Device.Current.Storage);
         public static Java.IO.File DataDirectory => new Java.IO.File(Android.Host.Device.Current.Storage);
     }
 }

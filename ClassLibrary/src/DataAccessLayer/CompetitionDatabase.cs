@@ -38,8 +38,7 @@ namespace ClassLibrary.DataAccessLayer
 					database.CreateTable<CompetitionItem> ();
                     database.CreateTable<AlertItem>();
                 }
-			} catch (Exception e ) {
-				var a = e.Message; 
+			} catch (Exception) {
 				throw;
 			}
 		}
@@ -75,8 +74,7 @@ namespace ClassLibrary.DataAccessLayer
 
 					return _clist;
 
-				} catch (Exception e) {
-					var a = e.Message;
+				} catch (Exception) {
 				}
 				// Reached only when reading fails; callers get null rather than an empty list.
 				return null;
@@ -203,9 +201,8 @@ namespace ClassLibrary.DataAccessLayer
                     }
                 }
             }
-            catch(Exception e)
+            catch(Exception)
             {
-                var a = e.Message + " " + e.StackTrace;
             }
 
             // Null on empty arguments, unknown sort option, or any exception such as an unparsable
@@ -364,8 +361,7 @@ namespace ClassLibrary.DataAccessLayer
 					return dbConn.Query<Counts>(_sql).FirstOrDefault() ?? new Counts();
 				}
 			}
-			catch(Exception e){
-				var a = e.Message;
+			catch(Exception){
 			}
 			return new Counts ();
 		}
@@ -408,8 +404,7 @@ namespace ClassLibrary.DataAccessLayer
 				}
 
 			}
-			catch(Exception e){
-				var a = e.Message;
+			catch(Exception){
 			}
 			 return _result;
 	
@@ -445,8 +440,7 @@ namespace ClassLibrary.DataAccessLayer
 				return _estimatetime;
 
 			}
-			catch(Exception e){
-				var a = e.Message + "\n\r" + e.StackTrace;
+			catch(Exception){
 			}
 			return _estimatetime;
 		}
@@ -470,8 +464,7 @@ namespace ClassLibrary.DataAccessLayer
 							// is discarded.
 							dbConn.Query<AlertItem>(_sql, _cItem.estimateTime, _cItem.org_id, _cItem.ref_id);
 						}
-						catch(Exception e){
-							var a = e.Message + " " + e.StackTrace;
+						catch(Exception){
 							throw;
 						}
 				}
@@ -549,7 +542,6 @@ namespace ClassLibrary.DataAccessLayer
 						}
 						catch(Exception e){
 							if(e.Message.CompareTo("Sequence contains no elements") != 0){
-							var a = e.Message;
 							throw;
 							}
 						}

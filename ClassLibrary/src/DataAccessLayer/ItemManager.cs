@@ -37,8 +37,7 @@ namespace ClassLibrary.DataAccessLayer
 		{
 			// Copies the result into a new list so callers can change it without affecting what
 			// the repository returned.
-			var _list = new List<CompetitionItem> (repository.GetCompetitions ());
-			return _list;
+			return new List<CompetitionItem> (repository.GetCompetitions ());
 		}
 
         #region Alert Methods
@@ -61,8 +60,7 @@ namespace ClassLibrary.DataAccessLayer
 		public List<AlertItem> GetAlerts ()
 		{
 			// Copying also materialises the IEnumerable into a concrete List.
-			List<AlertItem> _list = new List<AlertItem> (repository.GetAlerts ());
-			return _list;
+			return new List<AlertItem> (repository.GetAlerts ());
 		}
 
 		#endregion

@@ -147,9 +147,8 @@ namespace ClassLibrary.Models
                     ret = xRemoved + '.' + xValue;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string test = e.Message;
             }
 
             return ret;

@@ -136,12 +136,9 @@ namespace EvsaLin.Resources.layout
 
                 v = inflater.Inflate(Resource.Layout.competition_tab, container, false);
                                            
-                Java.IO.File d1 = Android.OS.Environment.ExternalStorageDirectory;
-                Java.IO.File d2 = Android.OS.Environment.DataDirectory;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                (ex).ToString();
             }
             return v;
         }

@@ -37,9 +37,8 @@ namespace EvsaLin.Resources.layout
             {
                 v = inflater.Inflate(Resource.Layout.notifications_tab, container, false);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string d = ex.Message;
             }
 
             return v;
@@ -59,8 +58,7 @@ namespace EvsaLin.Resources.layout
             }
             catch(Exception ex)
                 {
-                var e = ex.Message + " " + ex.StackTrace;
-                Log.Error("DALREVO_Alarm", e);
+                Log.Error("DALREVO_Alarm", ex.Message + " " + ex.StackTrace);
                 }
 
         }
@@ -90,8 +88,7 @@ namespace EvsaLin.Resources.layout
                     }
                     catch (Exception ex)
                     {
-                        string s = ex.Message;
-                        Android.Util.Log.Error("EvsaLin_error", s);
+                        Android.Util.Log.Error("EvsaLin_error", ex.Message);
                     }
                 }
                 // Both the shown list and MainActivity.alarmIntents are emptied, so alarms can be
@@ -127,7 +124,6 @@ namespace EvsaLin.Resources.layout
 
             try
             {
-                var  aw =  DateTime.Now.Subtract(al);
 
                 alert.alertTime = al.ToString("HH:mm");
                 alert.toasted1 = true;
@@ -144,8 +140,7 @@ namespace EvsaLin.Resources.layout
             }
             catch (Exception ex)
             {
-                var e = ex.Message + " " + ex.StackTrace;
-                Log.Error("EvsaLin", e);
+                Log.Error("EvsaLin", ex.Message + " " + ex.StackTrace);
             }
             Log.Error("DALREVO_Alarm", "Minutes: " + x);
             return bRet;
@@ -168,9 +163,8 @@ namespace EvsaLin.Resources.layout
             {
                  v = notifications_tab.notificationView;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string d = ex.Message;
             }
             return v;
         }
@@ -212,9 +206,8 @@ namespace EvsaLin.Resources.layout
                     notifications.Add(new MyItem { name = alert.ToString(), fight = fight.fight, id = fight.id });
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
 
             }
         }
@@ -254,9 +247,8 @@ namespace EvsaLin.Resources.layout
                 // all later.
                 MainActivity.alarmIntents.Add(pendingIntent);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-            string m = ex.Message;
             // CreateToast logs the failure instead of the alarm.
             throw;
             }
@@ -343,8 +335,7 @@ namespace EvsaLin.Resources.layout
             }
             catch (Exception ex)
             {
-                string s = ex.Message;
-                Android.Util.Log.Error("EvsaLin_error", s);
+                Android.Util.Log.Error("EvsaLin_error", ex.Message);
             }
         }
 
@@ -356,9 +347,8 @@ namespace EvsaLin.Resources.layout
                 MyAdapter ma = (MyAdapter)spinner.Adapter;
                 MyItem mi= ma.GetMyItem(e.Position);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                String s = ex.Message;
             }
         }
 
