@@ -386,18 +386,18 @@ namespace EvsaLin.Resources.layout
           mystring = mystring + lastname1 + " ";
         }
 
-        if (result == 2 || result == 1)
+        if (result == (int)FIGHT_FILTER.COMING || result == (int)FIGHT_FILTER.ALL)
         {
           mystring += " - ";
         }
 
-        if (result == 3)
+        if (result == (int)FIGHT_FILTER.ENDED)
         {
           var MyResult = ConstructJsonValue("Result", oneObject);
           mystring = mystring + " " + MyResult + " ";
         }
 
-        if (result == 1)
+        if (result == (int)FIGHT_FILTER.ALL)
         {
           var Winner = ConstructJsonValue("Winner", oneObject);
 
@@ -504,7 +504,7 @@ namespace EvsaLin.Resources.layout
           case ClassLibrary.DataLayer.FIGHT_FILTER.ALL:
             {
 
-              combined += ConstructNames(fightJson, 1);
+              combined += ConstructNames(fightJson, (int)FIGHT_FILTER.ALL);
               fightJson.TryGetValue("EstimateTime", out json);
               combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("FightType", out json);
@@ -513,7 +513,7 @@ namespace EvsaLin.Resources.layout
             }
           case ClassLibrary.DataLayer.FIGHT_FILTER.COMING:
             {
-              combined += ConstructNames(fightJson, 2);
+              combined += ConstructNames(fightJson, (int)FIGHT_FILTER.COMING);
               fightJson.TryGetValue("EstimateTime", out json);
               combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("FightType", out json);
@@ -522,7 +522,7 @@ namespace EvsaLin.Resources.layout
             }
           case ClassLibrary.DataLayer.FIGHT_FILTER.ENDED:
             {
-              combined += ConstructNames(fightJson, 3);
+              combined += ConstructNames(fightJson, (int)FIGHT_FILTER.ENDED);
               fightJson.TryGetValue("FightTime", out json);
               combined = combined + " " + json.ToString().Replace("\"", "") + ", ";
               fightJson.TryGetValue("Winner", out json);
@@ -536,7 +536,7 @@ namespace EvsaLin.Resources.layout
 
           case ClassLibrary.DataLayer.FIGHT_FILTER.MYCOMPEITOR:
             {
-              combined += ConstructNames(fightJson, 5);
+              combined += ConstructNames(fightJson, (int)FIGHT_FILTER.MYCOMPEITOR);
               fightJson.TryGetValue("EstimateTime", out json);
               combined = combined + " " + json.ToString().Replace("\"", "");
               fightJson.TryGetValue("Winner", out json);
@@ -549,7 +549,7 @@ namespace EvsaLin.Resources.layout
 
           case ClassLibrary.DataLayer.FIGHT_FILTER.MYTEAM:
             {
-              combined += ConstructNames(fightJson, 4);
+              combined += ConstructNames(fightJson, (int)FIGHT_FILTER.MYTEAM);
               fightJson.TryGetValue("EstimateTime", out json);
               combined = combined + " " + json.ToString().Replace("\"", "");
               break;

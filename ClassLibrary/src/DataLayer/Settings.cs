@@ -48,16 +48,16 @@ namespace ClassLibrary.DataLayer
         /// </summary>
         public static int GetSortOpt(string type)
         {
-            int sort = 0;
+            int sort = (int)SORTOPT.NONE;
 
             if (String.Compare("YEAR", type) == 0)
-                sort = 1;
+                sort = (int)SORTOPT.YEAR;
             if (String.Compare("MONTH", type) == 0)
-                sort = 2;
+                sort = (int)SORTOPT.MONTH;
             if (String.Compare("DAY", type) == 0)
-                sort = 3;
+                sort = (int)SORTOPT.DAY;
             if (String.Compare("NONE", type) == 0)
-                sort = 0;
+                sort = (int)SORTOPT.NONE;
 
             return sort;
         }
