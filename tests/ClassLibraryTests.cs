@@ -144,13 +144,13 @@ namespace Tests
         }
 
         [Fact]
-        public void GetAlertById_GivesTheEstimateOfTheMatchingAlert()
+        public void GetAlertEstimateTime_GivesTheEstimateOfTheMatchingAlert()
         {
             store.SaveAlertItem(new AlertItem { ref_id = "5", org_id = 1, estimateTime = "10:30" });
             store.SaveAlertItem(new AlertItem { ref_id = "6", org_id = 1, estimateTime = "11:45" });
-            Assert.Equal("11:45", store.GetAlertById(6, 1));
-            Assert.Equal("", store.GetAlertById(5, 2));
-            Assert.Null(store.GetAlertById(0, 1));
+            Assert.Equal("11:45", store.GetAlertEstimateTime(6, 1));
+            Assert.Equal("", store.GetAlertEstimateTime(5, 2));
+            Assert.Null(store.GetAlertEstimateTime(0, 1));
         }
 
         [Fact]

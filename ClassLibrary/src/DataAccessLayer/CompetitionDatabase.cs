@@ -411,13 +411,13 @@ namespace ClassLibrary.DataAccessLayer
 		}
 
         /// <summary>
-        /// Returns An alert By ref_id and org_id
+        /// Returns the estimate time of an alert by ref_id and org_id
         /// </summary>
         /// <param name="refID"></param>
         /// <param name="id"></param>
         /// <returns></returns>
 
-		public string GetAlertById(int refID, int id)
+		public string GetAlertEstimateTime(int refID, int id)
 		{
 			var _result = new List<AlertItem>();
 			var _estimatetime = "";

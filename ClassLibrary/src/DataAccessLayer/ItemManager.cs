@@ -194,15 +194,15 @@ namespace ClassLibrary.DataAccessLayer
 		}
 
         /// <summary>
-        /// Returns An alert By ref_id and org_id
+        /// Returns the estimate time of an alert by ref_id and org_id
         /// </summary>
         /// <param name="refID"></param>
         /// <param name="id"></param>
         /// <returns></returns>
-		public string GetAlertById(int refID, int id)
+		public string GetAlertEstimateTime(int refID, int id)
 		{
 			// Returns null when either id is zero, otherwise an empty string if nothing is found.
-			return repository.GetAlertById (refID, id);
+			return repository.GetAlertEstimateTime (refID, id);
 		}
 
         /// <summary>

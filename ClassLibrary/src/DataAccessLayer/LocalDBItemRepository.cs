@@ -91,9 +91,9 @@ namespace ClassLibrary.DataAccessLayer
         {
             return db.GetToastedFlag(toastNumber, org_id, refID);
         }
-        public String GetAlertById(int refID, int id)
+        public String GetAlertEstimateTime(int refID, int id)
         {
-            return db.GetAlertById(refID, id);
+            return db.GetAlertEstimateTime(refID, id);
         }
         public void SafeUpdate<T>(T _t)
         {

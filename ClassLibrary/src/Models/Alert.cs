@@ -32,7 +32,7 @@ namespace ClassLibrary.Models
         /// <summary>
         /// The setter discards the value, so the displayed text always comes from ToString.
         /// </summary>
-        public override string MyAttribute { get { return ToString(); } set { } }
+        public override string DisplayText { get { return ToString(); } set { } }
 
         public int area {
             get;

@@ -7,6 +7,6 @@ namespace ClassLibrary.Models
     {
         public abstract string GetName ();
         public abstract string GetCategory ();
-        public abstract string MyAttribute { get; set; }
+        public abstract string DisplayText { get; set; }
     }
 }

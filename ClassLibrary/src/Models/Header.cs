@@ -36,7 +36,7 @@ namespace ClassLibrary.Models
         public string Name { get; set; }
         public string Category { get; set; }
         public bool toasted { get; set; }
-        public override string MyAttribute
+        public override string DisplayText
         {
             get { return ToString(); }
             set { }
