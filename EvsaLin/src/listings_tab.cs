@@ -220,14 +220,14 @@ namespace EvsaLin.Resources.layout
       return view;
     }
 
-    private void spinner_SelectedFight(object sender, AdapterView.ItemClickEventArgs e)
+    private void lv_SelectedFight(object sender, AdapterView.ItemClickEventArgs e)
     {
       try
       {
-        var MyItemSpinner = (ListView)sender;
+        var listView = (ListView)sender;
         // Stores the tapped fight's id for MainActivity and switches the pager to page 1, where
         // that fight is shown.
-        MainActivity.ShowFightById = ((MyAdapter)MyItemSpinner.Adapter).GetMyItem(e.Position).id;
+        MainActivity.ShowFightById = ((MyAdapter)listView.Adapter).GetMyItem(e.Position).id;
 
         ((MainActivity)(this.Activity)).pager.SetCurrentItem(1, true);
       }
@@ -254,7 +254,7 @@ namespace EvsaLin.Resources.layout
         if (lv.Id == Resource.Id.lvCompanies)
         {
           lv.Adapter = myListAdapter;
-          lv.ItemClick += spinner_SelectedFight;
+          lv.ItemClick += lv_SelectedFight;
         }
         return view;
       }
@@ -350,9 +350,9 @@ namespace EvsaLin.Resources.layout
     /// Leading to a final string looking like this: "A.Smith vs B.Jones"
     /// </summary>
     /// <param name="oneObject"></param>
-    /// <param name="result"></param>
+    /// <param name="filter"></param>
     /// <returns></returns>
-    private string ConstructNames(JsonObject oneObject, int result)
+    private string ConstructNames(JsonObject oneObject, int filter)
     {
       var mystring = "";
       var append = "";
@@ -386,18 +386,18 @@ namespace EvsaLin.Resources.layout
           mystring = mystring + lastname1 + " ";
         }
 
-        if (result == (int)FIGHT_FILTER.COMING || result == (int)FIGHT_FILTER.ALL)
+        if (filter == (int)FIGHT_FILTER.COMING || filter == (int)FIGHT_FILTER.ALL)
         {
           mystring += " - ";
         }
 
-        if (result == (int)FIGHT_FILTER.ENDED)
+        if (filter == (int)FIGHT_FILTER.ENDED)
         {
           var MyResult = ConstructJsonValue("Result", oneObject);
           mystring = mystring + " " + MyResult + " ";
         }
 
-        if (result == (int)FIGHT_FILTER.ALL)
+        if (filter == (int)FIGHT_FILTER.ALL)
         {
           var Winner = ConstructJsonValue("Winner", oneObject);
 
@@ -434,7 +434,7 @@ namespace EvsaLin.Resources.layout
       return mystring + append;
     }
 
-    public async Task<List<int>> GetCount(int _type, int teamnumber = 0, string firstname = "", string lastname = "")
+    public async Task<List<int>> GetFightIds(int _type, int teamnumber = 0, string firstname = "", string lastname = "")
     {
       List<int> res = new List<int>();
 
@@ -678,7 +678,7 @@ namespace EvsaLin.Resources.layout
         {
           TeamNumber = System.Convert.ToInt32(Settings.defaultSelected_team_id);
         }
-        var ids = await GetCount((int)Settings.selected_fight_filter, TeamNumber, CompetitorFirstName, CompetitorLastName);
+        var ids = await GetFightIds((int)Settings.selected_fight_filter, TeamNumber, CompetitorFirstName, CompetitorLastName);
 
         var count = ids.Count;
 

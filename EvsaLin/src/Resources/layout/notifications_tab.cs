@@ -330,7 +330,7 @@ namespace EvsaLin.Resources.layout
                     lv.Adapter = myListAdapter;
                     // The handler is added on every call, so opening the list again attaches it
                     // once more.
-                    lv.ItemClick += spinner_SelectedNotification;
+                    lv.ItemClick += lv_SelectedNotification;
                 } 
             }
             catch (Exception ex)
@@ -339,12 +339,12 @@ namespace EvsaLin.Resources.layout
             }
         }
 
-        void spinner_SelectedNotification(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
+        void lv_SelectedNotification(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
         {
-            var spinner = (ListView)sender;
+            var listView = (ListView)sender;
             try
             {
-                MyAdapter ma = (MyAdapter)spinner.Adapter;
+                MyAdapter ma = (MyAdapter)listView.Adapter;
                 MyItem mi= ma.GetMyItem(e.Position);
             }
             catch (Exception)
